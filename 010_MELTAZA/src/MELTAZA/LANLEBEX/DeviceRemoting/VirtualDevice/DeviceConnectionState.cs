@@ -1,0 +1,35 @@
+namespace MELTAZA.LANLEBEX.DeviceRemoting.VirtualDevice
+{
+    #region Enums
+    /// <summary>
+	/// Different states of the device connection
+	/// </summary>
+    public enum DeviceConnectionState
+    {
+        /// <summary>
+        /// device is disconnected
+        /// </summary>
+        Disconnected,
+        /// <summary>
+        /// device is connecting
+        /// </summary>
+        Connecting,
+        /// <summary>
+        /// device is connected
+        /// </summary>
+        Connected,
+        /// <summary>
+        /// device doesn't respond
+        /// </summary>
+        Timeout,
+        /// <summary>
+        /// wrong object was returned by connection
+        /// </summary>
+        WrongDevice,
+        /// <summary>
+        /// device is disconnecting
+        /// </summary>
+        Disconnecting,
+    }
+    #endregion
+}
