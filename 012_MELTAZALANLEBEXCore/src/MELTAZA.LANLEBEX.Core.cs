@@ -1680,18 +1680,3 @@ namespace MELTAZA.LANLEBEX.Core.Timer
 		#endregion
 	}
 }
-namespace MELTAZA.LANLEBEX.Core.Utilities
-{
-	public interface IDisposedAware
-	{
-		#region Properties
-
-		bool IsDisposed
-		{
-			get;
-		}
-
-		#endregion
-	}
-
-}
