@@ -1,0 +1,7 @@
+// Stand-in for Android's Bundle: the saved state handed to OnCreate.
+namespace Android.OS
+{
+    public class Bundle
+    {
+    }
+}

@@ -1,0 +1,114 @@
+// Stand-in for Android's Looper: a thread's message loop. The main looper is the app's UI
+// thread; its SynchronizationContext posts back to it, as on Android.
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+
+namespace Android.OS
+{
+    public sealed class Looper
+    {
+        [ThreadStatic] private static Looper _current;
+
+        private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
+
+        private Looper()
+        {
+            Thread = Thread.CurrentThread;
+        }
+
+        public static Looper MainLooper { get; private set; }
+
+        public Thread Thread { get; }
+
+        public bool IsCurrentThread => Thread.CurrentThread == Thread;
+
+        public static Looper MyLooper() => _current;
+
+        public static void Prepare()
+        {
+            _current = new Looper();
+            SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext(_current));
+        }
+
+        public static void PrepareMainLooper()
+        {
+            Prepare();
+            MainLooper = _current;
+        }
+
+        /// <summary>
+        /// Runs the calling thread's queue until Quit.
+        /// </summary>
+        public static void Loop()
+        {
+            foreach (var action in _current._queue.GetConsumingEnumerable())
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    // Android would end the app here; the stand-in reports it and goes on.
+                    Console.Error.WriteLine("Unhandled exception on the main thread: " + e);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Starts a thread that prepares the main looper and loops on it; returns once it runs.
+        /// </summary>
+        public static Looper StartMainLooperThread()
+        {
+            var ready = new ManualResetEventSlim();
+            var thread = new Thread(() =>
+            {
+                PrepareMainLooper();
+                ready.Set();
+                Loop();
+            }) { IsBackground = true, Name = "main" };
+            thread.Start();
+            ready.Wait();
+            return MainLooper;
+        }
+
+        public void Post(Action action)
+        {
+            if (!_queue.IsAddingCompleted)
+            {
+                _queue.Add(action);
+            }
+        }
+
+        public void Quit() => _queue.CompleteAdding();
+
+        private sealed class LooperSynchronizationContext : SynchronizationContext
+        {
+            private readonly Looper _looper;
+
+            public LooperSynchronizationContext(Looper looper)
+            {
+                _looper = looper;
+            }
+
+            public override void Post(SendOrPostCallback d, object state) => _looper.Post(() => d(state));
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (_looper.IsCurrentThread)
+                {
+                    d(state);
+                    return;
+                }
+                using (var done = new ManualResetEventSlim())
+                {
+                    _looper.Post(() => { try { d(state); } finally { done.Set(); } });
+                    done.Wait();
+                }
+            }
+
+            public override SynchronizationContext CreateCopy() => this;
+        }
+    }
+}
