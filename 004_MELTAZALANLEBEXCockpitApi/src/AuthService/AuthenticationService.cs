@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using JWT;
+using JWT.Serializers;
 using MELTAZA.LANLEBEX.Cockpit.Api.AuthModels;
 using MELTAZA.LANLEBEX.Cockpit.Api.Persistence;
 using MELTAZA.LANLEBEX.Cockpit.Api.RestService;
@@ -14,6 +15,7 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using MELTAZA.LANLEBEX.Core.Trace;
 using DaldeMex.Core;
+using DaldeMex.Core.Models;
 
 namespace MELTAZA.LANLEBEX.Cockpit.Api.AuthService
 {
@@ -276,7 +278,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Api.AuthService
                 var token = await GetAccessToken();
                 // The token is decoded without checking its signature, only to read claims. Any
                 // decoding error, or a missing "sub", ends up as an empty string.
-                IDictionary<string, object> values = JsonWebToken.DecodeToObject(token, "", false) as IDictionary<string, object>;
+                IDictionary<string, object> values = new JwtDecoder(new JsonNetSerializer(), new JwtBase64UrlEncoder()).DecodeToObject<Dictionary<string, object>>(token);
                 if (values == null)
                 {
                     return "";

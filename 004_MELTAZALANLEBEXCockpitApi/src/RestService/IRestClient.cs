@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
+using DaldeMex.Core.Models;
 
 namespace MELTAZA.LANLEBEX.Cockpit.Api.RestService
 {
