@@ -103,11 +103,11 @@ namespace Cockpit.Backend
                 }
             });
 
-            consent.MapGet("/agreements/partner/{partnerId}", (string partnerId, Guid? userId) =>
+            consent.MapGet("/agreements/partner/{partnerId}", (string partnerId, string userId) =>
             {
                 lock (store)
                 {
-                    return BackendServer.Json(store.Agreements.Where(a => a.PartnerExternalId == partnerId && (userId == null || a.UserId == userId)).ToList());
+                    return BackendServer.Json(store.Agreements.Where(a => a.PartnerExternalId == partnerId && (string.IsNullOrEmpty(userId) || a.UserId.ToString() == userId)).ToList());
                 }
             });
 
