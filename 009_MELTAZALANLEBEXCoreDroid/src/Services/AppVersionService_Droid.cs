@@ -27,5 +27,13 @@ namespace MELTAZA.LANLEBEX.Core.Droid.Services
             // The integer version code as a decimal string, e.g. 42 gives "42".
             return output.VersionCode.ToString();
         }
+
+        /// <summary>
+        /// Returns the app's package name, Android's counterpart of a bundle identifier.
+        /// </summary>
+        public string GetBundleIdentifier()
+        {
+            return Application.Context.PackageName;
+        }
     }
 }

@@ -4,6 +4,7 @@ using System.Timers;
 using MELTAZA.LANLEBEX.Core.Timer;
 using MELTAZA.LANLEBEX.Core.Utilities;
 using Timer = System.Timers.Timer;
+using ElapsedEventArgs = System.Timers.ElapsedEventArgs;
 
 
 namespace MELTAZA.LANLEBEX.Core.Droid.Timer

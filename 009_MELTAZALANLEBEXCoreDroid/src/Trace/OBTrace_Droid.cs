@@ -5,7 +5,7 @@ using GalaSoft.MvvmLight.Ioc;
 
 using Android.Util;
 
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using MELTAZA.LANLEBEX.Core.Droid.Timer;
 using MELTAZA.LANLEBEX.Core.Timer;
 using MELTAZA.LANLEBEX.Core.Trace;
@@ -13,7 +13,7 @@ using MELTAZA.LANLEBEX.Core.Trace;
 
 namespace MELTAZA.LANLEBEX.Core.Droid.Trace
 {
-	public sealed class OBTrace_Droid : ITrace
+	public sealed class OBTrace_Droid : OBTraceBase
 	{
 		private LogMessageComposer Composer { get; } = new LogMessageComposer();
 
@@ -48,7 +48,7 @@ namespace MELTAZA.LANLEBEX.Core.Droid.Trace
 			return method;
 		}
 
-		public void LogMethod(string additionalInfo, string tag)
+		public override void LogMethod(string additionalInfo, string tag)
 		{
 			// Frame 0 is this method and frame 1 its direct caller, so frame 2 names the method
 			// one further call up; a shorter stack gives a null method.
@@ -58,7 +58,7 @@ namespace MELTAZA.LANLEBEX.Core.Droid.Trace
 			Output(tag, message, LogMessageType.Info);
 		}
 
-		public void Output(string tag, string message, LogMessageType type)
+		public override void Output(string tag, string message, LogMessageType type)
 		{
 			// Messages with an empty or null tag or text are dropped without logging.
 			if (!string.IsNullOrEmpty(tag) && !string.IsNullOrEmpty(message))
@@ -67,6 +67,14 @@ namespace MELTAZA.LANLEBEX.Core.Droid.Trace
 				// A null method from an unmapped type means nothing is written.
 				method?.Invoke(tag, message);
 			}
+		}
+
+		/// <summary>
+		/// Writes through the same Android log calls as Output, which this replaces.
+		/// </summary>
+		public override void Log(string tag, string message, LogMessageType type)
+		{
+			Output(tag, message, type);
 		}
 
 
@@ -81,7 +89,7 @@ namespace MELTAZA.LANLEBEX.Core.Droid.Trace
 
 			if (!ServiceLocator.IsLocationProviderSet)
 			{
-				ServiceLocator.SetLocatorProvider(() => container);
+				ServiceLocator.SetLocatorProvider(() => new SimpleIocServiceLocator(container));
 			}
 
 			if (!container.IsRegistered<IMetronomeFactory>())

@@ -15,6 +15,7 @@ namespace Android.OS
         private Looper()
         {
             Thread = Thread.CurrentThread;
+            SynchronizationContext = new LooperSynchronizationContext(this);
         }
 
         public static Looper MainLooper { get; private set; }
@@ -23,12 +24,21 @@ namespace Android.OS
 
         public bool IsCurrentThread => Thread.CurrentThread == Thread;
 
+        /// <summary>
+        /// Posts to this looper; set as its thread's context and handed out as
+        /// Application.SynchronizationContext for the main looper.
+        /// </summary>
+        internal SynchronizationContext SynchronizationContext { get; }
+
         public static Looper MyLooper() => _current;
+
+        internal static Looper RequireMainLooper() =>
+            MainLooper ?? throw new InvalidOperationException("The main looper is not running.");
 
         public static void Prepare()
         {
             _current = new Looper();
-            SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext(_current));
+            SynchronizationContext.SetSynchronizationContext(_current.SynchronizationContext);
         }
 
         public static void PrepareMainLooper()

@@ -1,0 +1,14 @@
+// Stand-in for Android's Manifest.Permission: the permission names the app asks for.
+namespace Android
+{
+    public static class Manifest
+    {
+        public static class Permission
+        {
+            public const string AccessCoarseLocation = "android.permission.ACCESS_COARSE_LOCATION";
+            public const string AccessFineLocation = "android.permission.ACCESS_FINE_LOCATION";
+            public const string BluetoothConnect = "android.permission.BLUETOOTH_CONNECT";
+            public const string BluetoothScan = "android.permission.BLUETOOTH_SCAN";
+        }
+    }
+}
