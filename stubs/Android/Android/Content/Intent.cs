@@ -21,7 +21,7 @@ namespace Android.Content
             Action = action;
         }
 
-        public string Action { get; set; }
+        public string Action { get; }
 
         public Intent SetFlags(ActivityFlags flags)
         {

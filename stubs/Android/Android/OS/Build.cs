@@ -5,12 +5,11 @@ using System;
 
 namespace Android.OS
 {
+    /// <summary>
+    /// API levels; the app names them by number.
+    /// </summary>
     public enum BuildVersionCodes
     {
-        M = 23,
-        P = 28,
-        S = 31,
-        Tiramisu = 33
     }
 
     public static class Build
