@@ -8,7 +8,7 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Commands
     /// <summary>
     /// check the last exception list on the device
     /// </summary>
-    public class CheckLastExceptionListCommand : ErrorAwareDeviceCommand<bool>
+    internal class CheckLastExceptionListCommand : ErrorAwareDeviceCommand<bool>
     {
         /// <summary>
         /// The filter bytes are sent unchanged as the command parameter.

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
-using Evvodor.Lanlebex.DeviceRemoting.ProtocolHandling;
+using MELTAZA.LANLEBEX.DeviceRemoting.ProtocolHandling;
 using MELTAZA.LANLEBEX.ViennaRemoting.UNE.Data;
 
 namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Commands

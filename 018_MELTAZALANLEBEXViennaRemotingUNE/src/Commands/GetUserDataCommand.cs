@@ -10,7 +10,7 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Commands
     /// <summary>
     /// read user data from device
     /// </summary>
-    public class GetUserDataCommand : ErrorAwareDeviceCommand<UserData>
+    internal class GetUserDataCommand : ErrorAwareDeviceCommand<UserData>
     {
         public GetUserDataCommand(TimeSpan? timeout, CancellationToken cancellationToken) : base(timeout, cancellationToken)
         {

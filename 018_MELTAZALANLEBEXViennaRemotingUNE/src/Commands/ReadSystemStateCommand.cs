@@ -7,7 +7,7 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Commands
     /// <summary>
     /// read system state
     /// </summary>
-    public class ReadSystemStateCommand : SimpleCommand<byte[]>
+    internal class ReadSystemStateCommand : SimpleCommand<byte[]>
     {
         public ReadSystemStateCommand(TimeSpan? timeout, CancellationToken cancellationToken) : base(timeout, cancellationToken)
         {

@@ -7,7 +7,7 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Commands
     /// <summary> 
     /// Class to Resets Device
     /// </summary>
-    public class ResetDeviceCommand : SimpleCommand<bool>
+    internal class ResetDeviceCommand : SimpleCommand<bool>
     {
         public ResetDeviceCommand(TimeSpan? timeout, CancellationToken cancellationToken) : base(timeout, cancellationToken)
         {

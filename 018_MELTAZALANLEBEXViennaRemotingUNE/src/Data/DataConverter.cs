@@ -8,7 +8,7 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Data
     /// <summary>
     /// Static helpers that convert hex strings, text, pictograms, reply streams and error codes.
     /// </summary>
-    public class DataConverter
+    public static class DataConverter
     {
         /// <summary>
         /// Converts an 8 bit hex string to its integer value. E.g. "0080" => 128
@@ -87,7 +87,7 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Data
         /// <param name="text">String to convert</param>
         /// <param name="utfEncoding">If false, Windows-1252 encoding will be used, else UTF8</param>
         /// <returns>The byte array</returns>
-	    public static byte[] TextToBytes(string text, bool utfEncoding = false)
+	    public static byte[] TextToBytes(this string text, bool utfEncoding = false)
         {
             if (!utfEncoding)
             {
@@ -182,7 +182,7 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Data
         /// Skips ignoredBytes from the current position and copies at most maximumBufferSize of the
         /// rest; 0 means no limit. Returns null when the stream is no longer than ignoredBytes.
         /// </summary>
-        public static byte[] MemoryStreamToByteBuffer(MemoryStream memstream, int ignoredBytes, UInt32 maximumBufferSize)
+        public static byte[] MemoryStreamToByteBuffer(this MemoryStream memstream, int ignoredBytes, UInt32 maximumBufferSize)
         {
             byte[] returnBytes = null;
             if (memstream.Length > ignoredBytes)

@@ -7,6 +7,9 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Exceptions
     /// </summary>
     public class CommandException : Exception
     {
+        /// <summary>
+        /// Carries the given text as the exception message.
+        /// </summary>
         public CommandException(string message) : base(message)
         {
         }

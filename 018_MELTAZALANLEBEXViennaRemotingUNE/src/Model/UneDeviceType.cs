@@ -11,6 +11,9 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Model
         CLeg,
         Aos,
         CeniorLeg,
+        GeniumX4,
+        Kenevo,
+        CBrace,
         /// <summary>
         /// Listed last, so it takes the highest implicit value rather than 0.
         /// </summary>

@@ -8,6 +8,7 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting
         Connected, 
         Lost, 
         Closed,
+        Open,
         Opening, 
         OpenFailed, 
         Unavailable, 

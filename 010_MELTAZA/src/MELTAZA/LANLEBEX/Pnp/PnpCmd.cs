@@ -12,6 +12,17 @@ namespace MELTAZA.LANLEBEX.Pnp {
 		SetVersion = 6,
 		Reset = 7,
 		AllSymbolData = 8,
-		SlavePassthrough = 9
+		SlavePassthrough = 9,
+		/// <summary>
+		/// The names PnpDevice sends and receives under, each another name of a code above; the
+		/// device information request doubles as the alive message.
+		/// </summary>
+		DeviceInformation = DeviceInfo,
+		Alive = DeviceInfo,
+		GetSymbolInformation = SymbolInformation,
+		EnAutoSendForSymbol = EnableSymbolAutoSend,
+		WriteSymbolData = SymbolData,
+		WriteDeviceInformation = SetVersion,
+		ModBusPassThrough = SlavePassthrough
 	}
 }

@@ -13,7 +13,11 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.Channel
             //use filter.Contains
             Contains =3,
             //use filter.Equals
-            Equals = 4
+            Equals = 4,
+            //no filter: the name callers use to skip this check
+            Either = None,
+            //use filter.Equals
+            Exactly = Equals
         };
         public CompareMethod AddressCompareMethod { get; set; }
         public string AddressFilter { get; set; }

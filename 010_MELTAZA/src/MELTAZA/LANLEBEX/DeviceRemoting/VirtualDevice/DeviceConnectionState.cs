@@ -30,6 +30,18 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.VirtualDevice
         /// device is disconnecting
         /// </summary>
         Disconnecting,
+        /// <summary>
+        /// the link ended: another name of Disconnected
+        /// </summary>
+        Unconnected = Disconnected,
+        /// <summary>
+        /// device isn't connected: another name of Disconnected
+        /// </summary>
+        DeviceNotConnected = Disconnected,
+        /// <summary>
+        /// connection failed because the device stopped responding: another name of Timeout
+        /// </summary>
+        DeviceConnectionError = Timeout,
     }
     #endregion
 }

@@ -3,10 +3,10 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Evvodor.Lanlebex.DeviceRemoting.Annotations;
-using Evvodor.Lanlebex.DeviceRemoting.Channel;
+using MELTAZA.LANLEBEX.DeviceRemoting.Annotations;
+using MELTAZA.LANLEBEX.DeviceRemoting.Channel;
 
-namespace Evvodor.Lanlebex.DeviceRemoting.ChannelContainer
+namespace MELTAZA.LANLEBEX.DeviceRemoting.ChannelContainer
 {
     public class ChannelContainer : INotifyPropertyChanged
     {

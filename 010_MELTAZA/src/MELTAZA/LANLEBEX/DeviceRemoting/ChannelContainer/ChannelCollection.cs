@@ -1,7 +1,7 @@
-using Evvodor.Lanlebex.DeviceRemoting.Channel;
-using Evvodor.Lanlebex.DeviceRemoting.Helpers;
+using MELTAZA.LANLEBEX.DeviceRemoting.Channel;
+using MELTAZA.LANLEBEX.DeviceRemoting.Helpers;
 
-namespace Evvodor.Lanlebex.DeviceRemoting.ChannelContainer {
+namespace MELTAZA.LANLEBEX.DeviceRemoting.ChannelContainer {
 
 	/// <summary>
 	/// Channels are keyed by their own hash code, so Add, Contains and Remove must all derive the
@@ -9,15 +9,15 @@ namespace Evvodor.Lanlebex.DeviceRemoting.ChannelContainer {
 	/// </summary>
 	public class ChannelCollection : ObservableConcurrentDictionary<int, Channel.Channel> {
 
-		public delegate void ItemInsertedEventHandler(Evvodor.Lanlebex.DeviceRemoting.Channel.Channel channel);
+		public delegate void ItemInsertedEventHandler(MELTAZA.LANLEBEX.DeviceRemoting.Channel.Channel channel);
 
 		public event ItemInsertedEventHandler ItemInserted;
 
-		public delegate void ItemRemovedEventHandler(Evvodor.Lanlebex.DeviceRemoting.Channel.Channel channel);
+		public delegate void ItemRemovedEventHandler(MELTAZA.LANLEBEX.DeviceRemoting.Channel.Channel channel);
 
 		public event ItemRemovedEventHandler ItemRemoved;
 
-		new public Evvodor.Lanlebex.DeviceRemoting.Channel.Channel this[int index] {
+		new public MELTAZA.LANLEBEX.DeviceRemoting.Channel.Channel this[int index] {
 
 			get {
 
