@@ -225,7 +225,13 @@ namespace MELTAZA.LANLEBEX.Core.Services.Dialogs
 		Danger = 1,
 		Warning = 2,
 		Caution = 3,
-		Notice = 4
+		Notice = 4,
+		/// <summary>
+		/// Plain messages without a safety sign, the same as Default.
+		/// </summary>
+		Info = Default,
+		Neutral = Default,
+		Normal = Default
 	}
 }
 namespace MELTAZA.LANLEBEX.Core

@@ -54,7 +54,28 @@ namespace MELTAZA.LANLEBEX.StandardControls
             BodyText,
             DetailText,
             WarningText,
-            MenuSectionHeadline
+            MenuSectionHeadline,
+
+            /// <summary>
+            /// Other names for the styles above, as the pages name them. The numbers in the order
+            /// above stay as they are, so 3 is PageHeadline and 9 DetailText.
+            /// </summary>
+            Default = Standard,
+            Normal = Standard,
+            Title = PageHeadline,
+            MainHeading = PageHeadline,
+            Header = Headline,
+            SubTitle = SubHeadline,
+            Subtitle2 = SubHeadline,
+            ListItemTitle = SubHeadline,
+            SectionHeader = MenuGroupHeadline,
+            Body = BodyText,
+            Text = BodyText,
+            Paragraph = BodyText,
+            Description = BodyText,
+            Small = DetailText,
+            ListItemDetail = DetailText,
+            LabelBold = MenuSectionHeadline
         }
 
         /// <summary>

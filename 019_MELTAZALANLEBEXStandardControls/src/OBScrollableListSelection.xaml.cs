@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using MELTAZA.LANLEBEX.StandardControls.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -17,4 +17,11 @@ AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.GenericPa
     AttributeTargets.Delegate | AttributeTargets.Field | AttributeTargets.Event |
     AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.GenericParameter)]
     public sealed class NotNullAttribute : Attribute { }
+
+    /// <summary>
+    /// Marker attribute with no members; declares the annotated method raises PropertyChanged
+    /// for the property named by its caller.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute { }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Resources;
 using MELTAZA.LANLEBEX.Core;
-using MELTAZA.LANLEBEX.Core.Localization;
 using MELTAZA.LANLEBEX.StandardControls.Extensions;
 using MELTAZA.LANLEBEX.StandardControls.Localization.Resx;
 using Xamarin.Forms;

@@ -11,6 +11,25 @@ namespace MELTAZA.LANLEBEX.Core.Services.Dialogs
         Canceled,
         Yes,
         No,
-        ClosedInternal
+        ClosedInternal,
+        /// <summary>
+        /// Reported when a shown dialog is closed from code (CloseDialog) instead of by the user.
+        /// </summary>
+        Null,
+        Aborted,
+        Confirmed,
+        Continue,
+        NoAction,
+        PositiveAction,
+
+        /// <summary>
+        /// Other names for the same answers: the back button's Cancel is Canceled, and every
+        /// spelling of the affirmative answer (Ok, OK, Accepted) is Yes, the value the Yes button
+        /// of a dialog reports.
+        /// </summary>
+        Cancel = Canceled,
+        Ok = Yes,
+        OK = Yes,
+        Accepted = Yes
     }
 }

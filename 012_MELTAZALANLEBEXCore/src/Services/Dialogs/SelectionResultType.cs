@@ -10,6 +10,7 @@ namespace MELTAZA.LANLEBEX.Core.Services.Dialogs
         /// Ok is first, so a default-initialized SelectionResultType reads as Ok, not Cancel.
         /// </summary>
         Ok,
-        Cancel
+        Cancel,
+        Canceled = Cancel
     }
 }

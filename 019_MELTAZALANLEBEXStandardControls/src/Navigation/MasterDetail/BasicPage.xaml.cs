@@ -10,11 +10,9 @@ using MELTAZA.LANLEBEX.StandardControls.Extensions;
 using MELTAZA.LANLEBEX.StandardControls.Navigation.MasterDetail.InfoBar;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using MELTAZA.LANLEBEX.StandardControls.Helpers;
 
 namespace MELTAZA.LANLEBEX.StandardControls.Navigation.MasterDetail
 {
-    [XamlFilePath("Navigation\\MasterDetail\\BasicPage.xaml")]
     public partial class BasicPage : ContentPageExtension
     {
         //--------------------- Private Members ------------------------
@@ -475,9 +473,11 @@ namespace MELTAZA.LANLEBEX.StandardControls.Navigation.MasterDetail
             bool selectionRequired = false,
             string searchBarPlaceHolder = "")
         {
-            // All options are passed to the dialog constructor; the overload taking a configured
-            // dialog shows it the same way.
-            OBSelectionDialog obView = new OBSelectionDialog(itemSource, title, okButtonText, cancelButtonText, preSelectedItem, displayMemberPath, okButtonIsLight, cancelButtonIsLight, description, useSearchBar, useOkButtonOnly, selectionRequired, searchBarPlaceHolder);
+            // The options are passed to the dialog constructor, the light OK button and the
+            // required selection to its properties; the overload taking a configured dialog shows
+            // it the same way.
+            OBSelectionDialog obView = new OBSelectionDialog(itemSource, title, okButtonText, cancelButtonText, preSelectedItem, displayMemberPath, useSearchBar, useOkButtonOnly, description, false, cancelButtonIsLight, false, searchBarPlaceHolder)
+                { OkButtonIsLight = okButtonIsLight, SelectionRequired = selectionRequired };
             return ShowSelectionDialog(obView);
         }
 

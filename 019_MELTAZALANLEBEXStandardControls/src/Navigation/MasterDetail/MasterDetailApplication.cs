@@ -68,14 +68,14 @@ namespace MELTAZA.LANLEBEX.StandardControls.Navigation.MasterDetail
             await NavigationService.NavigateTo(pageKey, parameter);
         }
 
-        public void MasterPageSelectionLineEnable(string pageKey, bool enabled)
+        public void MasterPageSelectionLineEnable(string pageKey, bool isEnabled)
         {
             // Before initialization Master is a BasicPage, so this and the other menu helpers do
             // nothing and the getters return null.
             MasterPage masterPage = masterDetailPage.Master as MasterPage;
             if (masterPage != null)
             {
-                masterPage.MasterPageSelectionLineEnable(pageKey, enabled);
+                masterPage.MasterPageSelectionLineEnable(pageKey, isEnabled);
             }
         }
 

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace MELTAZA.LANLEBEX.StandardControls
+{
+    public class OBImage : Image
+    {
+    }
+}
