@@ -35,6 +35,7 @@ namespace MELTAZA.LANLEBEX.StandardControls
 
         public static readonly BindableProperty TypeProperty = BindableProperty.Create("Type", typeof(LabelType), typeof(OBLabel), LabelType.Standard);
 
+        [TypeConverter(typeof(OBLabelTypeConverter))]
         public LabelType Type
         {
             get => (LabelType)GetValue(TypeProperty);

@@ -32,6 +32,7 @@ namespace MELTAZA.LANLEBEX.StandardControls
             FontSize = OBCorporateStandards.DefaultButtonFontSize;
         }
 
+        [TypeConverter(typeof(OBColorTypeConverter))]
         public OBColor ColorStyle
         {
             get => (OBColor)GetValue(ColorStyleProperty);

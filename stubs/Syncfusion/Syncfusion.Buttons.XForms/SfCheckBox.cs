@@ -1,5 +1,5 @@
 // Stand-in for Syncfusion.XForms.Buttons.SfCheckBox: a Forms Button whose click toggles the
-// bindable IsChecked, with the check colours set on it.
+// bindable IsChecked, with the check colours and the text's line breaking set on it.
 using Xamarin.Forms;
 
 namespace Syncfusion.XForms.Buttons
@@ -14,6 +14,9 @@ namespace Syncfusion.XForms.Buttons
 
         public static readonly BindableProperty UncheckedColorProperty =
             BindableProperty.Create(nameof(UncheckedColor), typeof(Color), typeof(SfCheckBox), Color.Default);
+
+        public static readonly BindableProperty LineBreakModeProperty =
+            BindableProperty.Create(nameof(LineBreakMode), typeof(LineBreakMode), typeof(SfCheckBox), LineBreakMode.NoWrap);
 
         public SfCheckBox()
         {
@@ -36,6 +39,12 @@ namespace Syncfusion.XForms.Buttons
         {
             get => (Color)GetValue(UncheckedColorProperty);
             set => SetValue(UncheckedColorProperty, value);
+        }
+
+        public LineBreakMode LineBreakMode
+        {
+            get => (LineBreakMode)GetValue(LineBreakModeProperty);
+            set => SetValue(LineBreakModeProperty, value);
         }
     }
 }
