@@ -4,9 +4,19 @@ using System.Linq;
 using System.Threading.Tasks;
 using Android.OS;
 using Xamarin.Forms;
+using Xunit;
 
 namespace Cockpit.Tests.UI
 {
+    /// <summary>
+    /// Tests that use the main thread share one fixture and run one after another.
+    /// </summary>
+    [CollectionDefinition(Name)]
+    public sealed class MainLooperCollection : ICollectionFixture<MainLooperFixture>
+    {
+        public const string Name = "MainLooper";
+    }
+
     /// <summary>
     /// The app's main thread: the main looper with the Forms platform installed on it, as the
     /// Android stand-in starts them. Forms objects are made and used only on that thread.

@@ -17,7 +17,8 @@ namespace Cockpit.Tests.UI
     /// The master-detail application, navigation, dialogs and localisation of the standard
     /// controls, driven on the main thread as a user's taps would.
     /// </summary>
-    public class StandardControlsTests : IClassFixture<MainLooperFixture>
+    [Collection(MainLooperCollection.Name)]
+    public class StandardControlsTests
     {
         public class HomePage : BasicPage
         {
