@@ -28,7 +28,7 @@ namespace Cockpit.Tests.UI
         public MainLooperFixture()
         {
             looper = Looper.MainLooper ?? Looper.StartMainLooperThread();
-            Run(() => { Forms.Init(new Android.App.Activity(), null); return Task.FromResult(0); }).Wait();
+            Run(() => { Forms.Init(new global::Android.App.Activity(), null); return Task.FromResult(0); }).Wait();
         }
 
         /// <summary>
