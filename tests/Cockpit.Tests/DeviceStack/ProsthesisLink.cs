@@ -69,10 +69,7 @@ namespace Cockpit.Tests.DeviceStack
         public static async Task<(UneAdminDeviceDriver Driver, ProsthesisLink Link)> ConnectAsync(bool authenticate = true)
         {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-            if (DIProvider.Container == null)
-            {
-                DIProvider.Init(new Container());
-            }
+            DIProvider.Init(new Container());
             var link = new ProsthesisLink();
             var driver = new UneAdminDeviceDriver { AutoDeviceTimeoutDetection = false };
             var connected = new TaskCompletionSource<bool>();
