@@ -1,0 +1,6 @@
+namespace MELTAZA.LANLEBEX.Cockpit.Core.Services
+{
+	public class BuildInformationService : IBuildInformationService
+	{
+	}
+}
