@@ -173,6 +173,21 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid
             return Task.FromResult(false);
         }
 
+        /// <summary>
+        /// Android gives apps no call that removes a pairing; the user removes it in the Bluetooth
+        /// settings, which ShowBluetoothBondingRemovalScreen opens.
+        /// </summary>
+        public bool CanDeleteBondingFromDevice(string name, string address) => false;
+
+        public void ShowBluetoothBondingRemovalScreen(string name, string address)
+        {
+            var settingsIntent = new Android.Content.Intent(Android.Provider.Settings.ActionBluetoothSettings);
+            settingsIntent.SetFlags(Android.Content.ActivityFlags.NewTask);
+            Android.App.Application.Context.StartActivity(settingsIntent, null);
+        }
+
+        public bool DeleteBonding(string name, string address) => false;
+
         #region PERMISSION REQUEST
 
         public bool HasConnectPermission

@@ -13,13 +13,13 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid
             switch (state)
             {
                 case State.On:
-                    return BluetoothAdapterState.On;
+                    return BluetoothAdapterState.PoweredOn;
                 case State.TurningOff:
-                    return BluetoothAdapterState.Off;
+                    return BluetoothAdapterState.PoweredOff;
                 case State.TurningOn:
-                    return BluetoothAdapterState.Off;
+                    return BluetoothAdapterState.PoweredOff;
                 case State.Off:
-                    return BluetoothAdapterState.Off;
+                    return BluetoothAdapterState.PoweredOff;
                 // Any value not listed, including the -1 used when an extra is missing, becomes
                 // Unknown.
                 default:

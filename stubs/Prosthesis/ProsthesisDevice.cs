@@ -5,6 +5,7 @@
 // know, or cannot carry out, gets the error reply: its first letter and 'x'.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -104,6 +105,40 @@ namespace Prosthesis
         {
             Authenticated = false;
             channel.ResetChannel();
+        }
+
+        /// <summary>
+        /// Serves one link, such as the device's end of a Bluetooth link: the bytes read from it go
+        /// to Receive and the reply frames are written to it, until it ends; then Disconnect.
+        /// </summary>
+        public void Serve(Stream link)
+        {
+            Action<byte[]> reply = frame =>
+            {
+                try
+                {
+                    link.Write(frame, 0, frame.Length);
+                }
+                catch (IOException)
+                {
+                    // The link ended while the reply was on its way.
+                }
+            };
+            Output += reply;
+            try
+            {
+                var buffer = new byte[1024];
+                int read;
+                while ((read = link.Read(buffer, 0, buffer.Length)) > 0)
+                {
+                    Receive(buffer.Take(read).ToArray());
+                }
+            }
+            finally
+            {
+                Output -= reply;
+                Disconnect();
+            }
         }
 
         private void OnProtocolReceived(object sender, ProtocolEvent ev)

@@ -5,6 +5,10 @@ namespace MELTAZA.LANLEBEX.Bluetooth.TIO
     /// </summary>
     public enum TioOperationMode
     {
+        /// <summary>
+        /// No advertisement has told the mode yet.
+        /// </summary>
+        Unknown = -1,
         BondingOnly = 0,
         Functional = 1,
         BondableFunctional = 16

@@ -6,8 +6,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.Bluetooth;
 using MELTAZA.LANLEBEX.Bluetooth.Classic;
-using Evvodor.Lanlebex.DeviceRemoting;
-using Evvodor.Lanlebex.DeviceRemoting.Channel;
+using MELTAZA.LANLEBEX.DeviceRemoting;
+using MELTAZA.LANLEBEX.DeviceRemoting.Channel;
+using static MELTAZA.LANLEBEX.DeviceRemoting.Channel.ChannelFilter;
 using MELTAZA.LANLEBEX.Core;
 using MELTAZA.LANLEBEX.Core.Trace;
 
@@ -58,7 +59,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
 
         public void StartScan()
         {
-            trace?.LogInfo();
+            trace?.LogMethodName();
 
             IsScanning = true;
             lock (scanResultLock)
@@ -96,7 +97,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
 
         public void StopScan()
         {
-            trace?.LogInfo();
+            trace?.LogMethodName();
 
             this.IsScanning = false;
             if (this.btAdapter.IsDiscovering)
@@ -147,9 +148,10 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
 
             try
             {
-                // Cancellation lands here as a caught exception; the cleanup below then runs after
-                // the token callback has already resolved the task.
-                await Task.Delay(ScanningDuration, token);
+                // A match or the end of discovery ends the wait early. Cancellation lands here as a
+                // caught exception; the cleanup below then runs after the token callback has
+                // already resolved the task.
+                await await Task.WhenAny(tcs.Task, Task.Delay(ScanningDuration, token));
             }
             catch (TaskCanceledException)
             {
@@ -284,7 +286,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
 
         private void BluetoothBroadCastReceiverDeviceDiscoveryFinished(object sender, EventArgs e)
         {
-            trace?.LogInfo();
+            trace?.LogMethodName();
 
             // While a specific channel is being sought, the platform's end of discovery is hidden
             // from listeners and discovery is simply restarted.
@@ -316,7 +318,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
 
         private void OnDeviceDiscoveryFinished()
         {
-            trace?.LogInfo();
+            trace?.LogMethodName();
 
             DeviceDiscoveryFinished?.Invoke(this, EventArgs.Empty);
         }

@@ -10,13 +10,13 @@ using MELTAZA.LANLEBEX.Bluetooth.Exceptions;
 using MELTAZA.LANLEBEX.Core;
 using MELTAZA.LANLEBEX.Core.Trace;
 using Java.Util;
-using Evvodor.Lanlebex.DeviceRemoting;
+using MELTAZA.LANLEBEX.DeviceRemoting;
 
 namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
 {
     /// <summary>
-    /// Serial-profile data source for one device; Status moves Stopped -&gt; Starting -&gt; Started
-    /// -&gt; Stopped, and the tasks from StartAsync and StopAsync are finished from SetState.
+    /// Serial-profile data source for one device; Status moves Closed -&gt; Opening -&gt; Open
+    /// -&gt; Closed, and the tasks from StartAsync and StopAsync are finished from SetState.
     /// </summary>
     public class SppDataSource_Droid : IBluetoothSppDataSource
     {
@@ -65,7 +65,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
             device = dev;
             Name = dev.Name;
             adapter = BluetoothAdapter.DefaultAdapter;
-            Status = DataSourceStatus.Stopped;
+            Status = DataSourceStatus.Closed;
 
             trace = DIProvider.Container.Resolve<ITrace>();
 
@@ -83,6 +83,16 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
         public event BytesSentEventHandler BytesSent;
 
         public event StatusChangedEventHandler StatusChanged;
+
+        /// <summary>
+        /// Not raised: Android reports a pairing that no longer works as any other failed connect.
+        /// </summary>
+        public event EventHandler BluetoothBondingCorrupt;
+
+        /// <summary>
+        /// Not raised: the pairing request of a secure connect goes to Android's system dialog.
+        /// </summary>
+        public event EventHandler<BluetoothAuthorizationRequestEventArgs> DeviceAuthorizationRequest;
 
         public DataSourceStatus Status { get; private set; }
 
@@ -125,7 +135,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
         public Task StartAsync()
         {
             // A new completion source per start; SetState resolves it once the status leaves
-            // Starting.
+            // Opening.
             connectResultToken = new TaskCompletionSource<bool>();
             Connect(device);
             return connectResultToken.Task;
@@ -138,11 +148,11 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
         {
             // When already stopped there is no socket close to wait for, so the task completes at
             // once.
-            if (Status == DataSourceStatus.Stopped) return Task.CompletedTask;
+            if (Status == DataSourceStatus.Closed) return Task.CompletedTask;
 
             disconnectResultToken = new TaskCompletionSource<bool>();
             // Closing the socket makes the blocking read in the receive loop throw, which leads to
-            // ConnectionLost and Stopped, completing the task.
+            // ConnectionLost and Closed, completing the task.
             socket?.Close();
             return disconnectResultToken.Task;
         }
@@ -170,6 +180,11 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
 
         public bool LogCommunication { get; set; }
 
+        /// <summary>
+        /// Android's system dialog takes the code, so no request waits here for an answer.
+        /// </summary>
+        public bool AuthorizeDevice(string code = null) => false;
+
         public override string ToString() => $"{Name}({Address})";
 
         private void CompleteAsyncConnect()
@@ -178,11 +193,11 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
             // alone.
             if (connectResultToken == null || connectResultToken.Task.IsCompleted) return;
 
-            if (Status == DataSourceStatus.Started)
+            if (Status == DataSourceStatus.Open)
                 connectResultToken.TrySetResult(true);
-            else if (Status == DataSourceStatus.Stopped)
+            else if (Status == DataSourceStatus.Closed)
                 connectResultToken.TrySetException(new BluetoothConnectionFailedException());
-            else if (Status == DataSourceStatus.Stopping || Status == DataSourceStatus.Starting)
+            else if (Status == DataSourceStatus.Opening)
             {
                 // no return here, intended
             }
@@ -191,13 +206,13 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
         }
 
         /// <summary>
-        /// Completes only on Stopped; other states keep the caller waiting.
+        /// Completes only on Closed; other states keep the caller waiting.
         /// </summary>
         private void CompleteAsyncDisconnect()
         {
             if (disconnectResultToken == null || disconnectResultToken.Task.IsCompleted) return;
 
-            if (Status == DataSourceStatus.Stopped)
+            if (Status == DataSourceStatus.Closed)
                 disconnectResultToken.TrySetResult(true);
         }
 
@@ -212,7 +227,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
                 // register the pairing receiver so we can intercept a possibly needed bonding process
                 pairingReceiver.RegisterReceiver();
                 trace?.LogInfo("Connecting to: " + targetDevice, tag);
-                SetState(DataSourceStatus.Starting);
+                SetState(DataSourceStatus.Opening);
 
                 device = targetDevice;
 
@@ -225,7 +240,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
             catch (Exception e)
             {
                 trace?.LogException(e);
-                SetState(DataSourceStatus.Failed);
+                SetState(DataSourceStatus.OpenFailed);
                 throw;
             }
         }
@@ -236,9 +251,9 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
         /// </summary>
         private void ConnectionLost()
         {
-            // Setting Stopped first fails a connect that is still pending and completes a pending
+            // Setting Closed first fails a connect that is still pending and completes a pending
             // stop.
-            SetState(DataSourceStatus.Stopped);
+            SetState(DataSourceStatus.Closed);
             if (pairingReceiver.IsRegistered)
             {
                 pairingReceiver.UnregisterReceiver();
@@ -286,7 +301,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
             var inStream = socket.InputStream;
             outStream = socket.OutputStream;
 
-            SetState(DataSourceStatus.Started);
+            SetState(DataSourceStatus.Open);
             // Released only once the streams are ready, so the next attempt cannot start against a
             // half open link.
             connectionSemaphore.Release();

@@ -9,7 +9,7 @@ using Android.Bluetooth.LE;
 using Android.Content;
 using Android.Runtime;
 using Java.Util;
-using Evvodor.Lanlebex.DeviceRemoting;
+using MELTAZA.LANLEBEX.DeviceRemoting;
 using Trace = MELTAZA.LANLEBEX.Core.Trace;
 using MELTAZA.LANLEBEX.Bluetooth.Events;
 using MELTAZA.LANLEBEX.Bluetooth.Exceptions;
@@ -114,7 +114,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 		public Java.Util.Timer RssiDeferralTimer { get; set; } = new Java.Util.Timer();
 		internal TioDataSource_Droid(BluetoothDevice device)
 		{
-			Status = DataSourceStatus.Disconnected;
+			Status = DataSourceStatus.Closed;
 			UpdatePeripheral(device);
 
 			bondingReceiver = new BluetoothBroadcastReceiver();
@@ -132,6 +132,14 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 		public event BytesReceivedEventHandler BytesReceived;
 		public event BytesSentEventHandler BytesSent;
 		public event StatusChangedEventHandler StatusChanged;
+		/// <summary>
+		/// Not raised: Android reports a pairing that no longer works as any other failed setup.
+		/// </summary>
+		public event EventHandler BluetoothBondingCorrupt;
+		/// <summary>
+		/// Not raised: the pairing request of CreateBond goes to Android's system dialog.
+		/// </summary>
+		public event EventHandler<BluetoothAuthorizationRequestEventArgs> DeviceAuthorizationRequest;
 
 
 		#endregion events
@@ -154,7 +162,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 		public string Address { get; set; }
 
 		public BluetoothBondState BluetoothBondState => device.BondState.ToBluetoothBondState();
-		public BluetoothDataType ConnectionType => BluetoothDataType.BluetoothLowEnergy;
+		public BluetoothDataType ConnectionType => BluetoothDataType.TerminalIo;
 		/// <summary>
 		/// Once true it stays true. A device that reports Dual later also latches it.
 		/// </summary>
@@ -173,7 +181,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 
 		/// <summary>
 		/// Each call replaces the previous completion source. The task finishes when the status
-		/// reaches Ready (true) or Disconnected (false), or faults on a failed bond.
+		/// reaches Open (true) or Closed (false), or faults on a failed bond.
 		/// </summary>
 		public Task StartAsync()
 		{
@@ -339,7 +347,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 			{
 				if (status == GattStatus.Success)
 				{
-					// During setup, a successful credit write is the last step before Ready.
+					// During setup, a successful credit write is the last step before Open.
 					if (isConnecting)
 					{
 						//these write operations are part of the connection setup
@@ -350,7 +358,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 					}
 
 					// This runs after ProcessTioConnection, so localUartCreditsCount is still zero
-					// when Ready is reported, and the granted credits are added right after.
+					// when Open is reported, and the granted credits are added right after.
 					localUartCreditsCount += pendingLocalUartCreditsCount;
 
 					LogTraceInformation("New Local Credits count: " + localUartCreditsCount, "BTLE_TIO");
@@ -596,6 +604,11 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 
 		#region methods
 
+		/// <summary>
+		/// Android's system dialog takes the code, so no request waits here for an answer.
+		/// </summary>
+		public bool AuthorizeDevice(string code = null) => false;
+
 		public override string ToString() => Name + " " + Address;
 
 		internal void UpdatePeripheral(BluetoothDevice deviceUpdate)
@@ -630,7 +643,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 					ProcessTioConnection();
 				}
 				if (e.NewState == BluetoothBondState.None) {
-					connectResultToken?.TrySetException(new BluetoothBondingFailedException(true));
+					connectResultToken?.TrySetException(new BluetoothBondingFailedException());
 				}
 			}
 		}
@@ -643,13 +656,13 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 		{
 			if (connectResultToken != null && !connectResultToken.Task.IsCompleted)
 			{
-				if (Status == DataSourceStatus.Ready)
+				if (Status == DataSourceStatus.Open)
 				{
 					Task.Run(() => {
 						connectResultToken.TrySetResult(true);
 					});
 				}
-				else if (Status == DataSourceStatus.Disconnected)
+				else if (Status == DataSourceStatus.Closed)
 				{
 					Task.Run(() => {
 						connectResultToken.TrySetResult(false);
@@ -660,7 +673,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 
 		private void CompleteAsyncDisconnect()
 		{
-			if (disconnectResultToken != null && !disconnectResultToken.Task.IsCompleted && Status == DataSourceStatus.Disconnected)
+			if (disconnectResultToken != null && !disconnectResultToken.Task.IsCompleted && Status == DataSourceStatus.Closed)
 			{
 				disconnectResultToken.TrySetResult(true);
 			}
@@ -679,7 +692,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 				return;
 			}
 
-			OnStatusChanged(DataSourceStatus.Connecting);
+			OnStatusChanged(DataSourceStatus.Opening);
 
 			didSubscribeUartTx = false;
 			didSubscribeUartTxCredits = false;
@@ -711,7 +724,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 		/// <summary>
 		/// When a link is up, the method returns right after asking it to disconnect, and
 		/// completion waits for the connection-state callback. Otherwise the status is set to
-		/// Disconnected here and the task completes at once.
+		/// Closed here and the task completes at once.
 		/// </summary>
 		private void Disconnect()
 		{
@@ -727,9 +740,9 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 					return;
 				}
 
-				if(Status != DataSourceStatus.Disconnected)
+				if(Status != DataSourceStatus.Closed)
 				{
-					OnStatusChanged(DataSourceStatus.Disconnected);
+					OnStatusChanged(DataSourceStatus.Closed);
 				}
 
 				Trace.OBTrace.LogError("neither connected nor connecting...", "BTLE_TIO");
@@ -798,7 +811,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 				pendingLocalUartCreditsCount = 0;
 
 				// Throws if gattServer is already null. The catch block then still lets the status
-				// change to Disconnected.
+				// change to Closed.
 				gattServer.Close();
 				gattServer = null;
 				uartTxCharacteristic = null;
@@ -808,7 +821,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 			catch (Exception ex) {
 				Trace.OBTrace.LogWarning("TIO disconnecting error " + ex, "BTLE_TIO");
 			}
-			OnStatusChanged(DataSourceStatus.Disconnected);
+			OnStatusChanged(DataSourceStatus.Closed);
 		}
 
 		/// <summary>
@@ -836,7 +849,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 			}
 
 			isConnecting = false;
-			OnStatusChanged(DataSourceStatus.Disconnected);
+			OnStatusChanged(DataSourceStatus.Closed);
 		}
 
 		private void LogTraceInformation(string message, string tag) {
@@ -881,7 +894,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 		/// <summary>
 		/// Connection state machine, re-entered after each step completes. The order is: open GATT,
 		/// bond, discover services, write size (only when supported), subscribe to TX credits,
-		/// subscribe to TX, grant initial RX credits, then Ready. Each step returns and waits for
+		/// subscribe to TX, grant initial RX credits, then Open. Each step returns and waits for
 		/// its callback.
 		/// </summary>
 		private void ProcessTioConnection()
@@ -958,7 +971,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 				isConnecting = false;
 
 				Trace.OBTrace.LogInfo("TIO Connection established", "BTLE_TIO");
-				OnStatusChanged(DataSourceStatus.Ready);
+				OnStatusChanged(DataSourceStatus.Open);
 				
 			}
 			else

@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.Bluetooth;
 using Android.Bluetooth.LE;
 using MELTAZA.LANLEBEX.Bluetooth.TIO;
-using Evvodor.Lanlebex.DeviceRemoting.Channel;
+using MELTAZA.LANLEBEX.DeviceRemoting.Channel;
+using static MELTAZA.LANLEBEX.DeviceRemoting.Channel.ChannelFilter;
 using MELTAZA.LANLEBEX.Core.Trace;
 
 namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
@@ -52,6 +55,26 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
         {
             FinishBleScan();
         }
+
+        /// <summary>
+        /// A low-energy scan has no end of its own, so it is stopped after ScanningDuration.
+        /// </summary>
+        public async Task<List<IBluetoothDataSource>> ScanDevicesAsync()
+        {
+            StartScan();
+            await Task.Delay(ScanningDuration);
+            StopScan();
+            return DeviceList.ToList();
+        }
+
+        /// <summary>
+        /// The bonded low-energy and dual-mode devices, as GetChannelFromBondedDevices takes them.
+        /// </summary>
+        public List<IBluetoothDataSource> BondedDevices =>
+            bluetoothAdapter?.BondedDevices?
+                .Where(device => device.Type == BluetoothDeviceType.Le || device.Type == BluetoothDeviceType.Dual)
+                .Select(device => (IBluetoothDataSource)new TioDataSource_Droid(device))
+                .ToList() ?? new List<IBluetoothDataSource>();
 
         private Channel GetChannelFromBondedDevices(ChannelFilter filter)
         {

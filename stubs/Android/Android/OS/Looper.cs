@@ -2,6 +2,7 @@
 // thread; its SynchronizationContext posts back to it, as on Android.
 using System;
 using System.Collections.Concurrent;
+using System.Text;
 using System.Threading;
 
 namespace Android.OS
@@ -43,6 +44,9 @@ namespace Android.OS
 
         public static void PrepareMainLooper()
         {
+            // The app's process starts here, as on Android; Android's runtime has the code page
+            // encodings (such as Windows-1252) built in, which .NET registers on request.
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             Prepare();
             MainLooper = _current;
         }
