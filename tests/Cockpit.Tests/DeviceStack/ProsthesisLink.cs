@@ -94,7 +94,7 @@ namespace Cockpit.Tests.DeviceStack
         /// <summary>
         /// Gives the device timers a metronome; everything else comes from the app's container.
         /// </summary>
-        private class Container : IDependencyRegistrationContainer
+        internal class Container : IDependencyRegistrationContainer
         {
             public void Register<TInterface, TClass>() where TInterface : class where TClass : class, TInterface { }
             public void Register<TClass>() where TClass : class { }

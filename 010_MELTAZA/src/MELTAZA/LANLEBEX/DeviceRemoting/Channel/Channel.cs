@@ -241,7 +241,7 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.Channel
             this.statusChangesListenerTask = Task.Factory.StartNew(this.ReadFromChannelStatusChanges, this.queueListenerCancellationTokenSource.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
             this.statusChangesListenerTask.ConfigureAwait(false);
 
-            this.channcelExceptionListenerTask = Task.Factory.StartNew(this.ReadFromChannelExceptions, this.queueListenerCancellationTokenSource.Token);
+            this.channcelExceptionListenerTask = Task.Factory.StartNew(this.ReadFromChannelExceptions, this.queueListenerCancellationTokenSource.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
             this.channcelExceptionListenerTask.ConfigureAwait(false);
         }
 
