@@ -41,10 +41,7 @@ namespace Cockpit.Tests.Android
             SimpleIoc.Default.Reset();
             OBTrace_Droid.Init();
             SimpleIoc.Default.Register<IBluetoothClassicManager, BluetoothClassicManager_Droid>();
-            if (DIProvider.Container == null)
-            {
-                DIProvider.Init(new ProsthesisLink.Container());
-            }
+            DIProvider.Init(new ProsthesisLink.Container());
             BluetoothAdapter.DefaultAdapter.AddRemoteDevice(prosthesis.Settings.BluetoothName, prosthesis.Settings.Address, prosthesis.Serve);
             driver = new UneDeviceDriver();
             OnMainThread(() => service = new ViennaBluetoothService(driver));
