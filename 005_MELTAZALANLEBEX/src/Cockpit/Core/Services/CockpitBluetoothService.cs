@@ -39,6 +39,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.Services
 		private readonly ViennaBluetoothService viennaBluetoothService;
 		private readonly ITrace trace;
 		private List<OBDevice> discoveredDevices = new List<OBDevice>();
+		private Task disconnecting = Task.CompletedTask;
 
 		public CockpitBluetoothService(ITrace trace)
 		{
@@ -81,6 +82,8 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.Services
 		{
 			try
 			{
+				// The end of a link still being closed would be taken for the end of the new one.
+				await disconnecting;
 				if (await viennaBluetoothService.ConnectDeviceAsync(device.Address, CancellationToken.None).WaitAsync(ConnectTimeout))
 				{
 					UpdateState(BluetoothState.Authorizing);
@@ -120,13 +123,19 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.Services
 			return configuration;
 		}
 
-		public async Task DisconnectDeviceAsync()
+		public Task DisconnectDeviceAsync()
+		{
+			disconnecting = DisconnectAsync();
+			return disconnecting;
+		}
+
+		#endregion
+
+		private async Task DisconnectAsync()
 		{
 			await viennaBluetoothService.DisconnectDeviceAsync();
 			ConnectedDevice = null;
 		}
-
-		#endregion
 
 		/// <summary>
 		/// A device with simple authentication takes the PIN, or the token it gave for it, and
