@@ -7,7 +7,6 @@ using MELTAZA.LANLEBEX.Cockpit.Core.Entities;
 using MELTAZA.LANLEBEX.Cockpit.Core.Exceptions;
 using MELTAZA.LANLEBEX.Cockpit.Core.Services;
 using MELTAZA.LANLEBEX.Storage.Core;
-using Prosthesis;
 using SQLite;
 using Xunit;
 
