@@ -17,9 +17,9 @@ namespace Cockpit.Launcher
         /// The app has settled when the main thread answers at once and the screen stays the same
         /// this long; after SettleTimeout the screen is shown as it is.
         /// </summary>
-        public static TimeSpan Quiet = TimeSpan.FromMilliseconds(300);
-        public static TimeSpan SettleTimeout = TimeSpan.FromSeconds(10);
-        public static TimeSpan WaitTimeout = TimeSpan.FromSeconds(30);
+        private static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(300);
+        private static readonly TimeSpan SettleTimeout = TimeSpan.FromSeconds(10);
+        private static readonly TimeSpan WaitTimeout = TimeSpan.FromSeconds(30);
         private static readonly TimeSpan MainThreadTimeout = TimeSpan.FromSeconds(20);
         private static readonly TimeSpan Prompt = TimeSpan.FromMilliseconds(50);
 

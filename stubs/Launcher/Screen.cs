@@ -54,9 +54,9 @@ namespace Cockpit.Launcher
             lines.Clear();
             targets.Clear();
             Application application = Application.Current;
-            if (application?.MainPage == null)
+            Page page = application?.MainPage == null ? null : CurrentPage(application);
+            if (page == null)
                 return "(no page)";
-            Page page = CurrentPage(application);
             string title = (page as BasicPage)?.NavigationBar.Title;
             lines.Add("Title: " + (string.IsNullOrEmpty(title) ? page.Title : title));
             if (application.MainPage is MasterDetailPage menu && menu.IsPresented)
