@@ -40,6 +40,7 @@ using MELTAZA.LANLEBEX.Cockpit.Views.Settings;
 using MELTAZA.LANLEBEX.Cockpit.Views.SignUp;
 using MELTAZA.LANLEBEX.Cockpit.Views.Status;
 using MELTAZA.LANLEBEX.Cockpit.Views.Therapy;
+using MELTAZA.LANLEBEX.Core;
 using MELTAZA.LANLEBEX.Core.Services;
 using MELTAZA.LANLEBEX.Core.Services.Dialogs;
 using MELTAZA.LANLEBEX.StandardControls.Localization;
@@ -54,6 +55,41 @@ namespace MELTAZA.LANLEBEX.Cockpit
     {
         private readonly Action _initializePlatformIoc;
         private ILocalize _localizer;
+
+        /// <summary>
+        /// The platform hands in its registrations, which run first in InitializeIocContainer.
+        /// </summary>
+        public App(Action initializePlatformIoc)
+        {
+            InitializeComponent();
+            _initializePlatformIoc = initializePlatformIoc;
+
+            // The pages resolve through ServiceLocator, the device layers through DIProvider; both
+            // read the one SimpleIoc.Default container.
+            ServiceLocator.SetLocatorProvider(() => new SimpleIocServiceLocator(SimpleIoc.Default));
+            DIProvider.Init(new DependencyRegistrationContainer());
+
+            StartUp();
+        }
+
+        /// <summary>
+        /// This is async void, so exceptions go to the main thread's loop.
+        /// </summary>
+        private async void StartUp()
+        {
+            if (!await InitializeIocContainer())
+            {
+                return;
+            }
+            InitializeLocalization();
+            DialogConfiguration.InitializeDialogs();
+
+            var deviceService = SimpleIoc.Default.GetInstance<ICockpitDeviceService>();
+            deviceService.AppIsOnlineStateChanged += DeviceServiceOnAppIsOnlineStateChanged;
+            deviceService.CurrentlySelectedModeIndexChanged += DeviceServiceOnCurrentlySelectedModeIndexChanged;
+
+            await CreateMasterDetailAsync();
+        }
 
         /// <summary>
         /// Requires ILocalize to be registered, so this must run after InitializeIocContainer. The

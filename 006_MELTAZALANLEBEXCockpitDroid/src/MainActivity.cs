@@ -17,7 +17,7 @@ using MELTAZA.LANLEBEX.Core.Droid.Trace;
 using MELTAZA.LANLEBEX.Core.Services;
 using MELTAZA.LANLEBEX.Core.Timer;
 using MELTAZA.LANLEBEX.Core.Trace;
-using MELTAZA.LANLEBEX.Storage;
+using MELTAZA.LANLEBEX.Storage.Core;
 using MELTAZA.LANLEBEX.Storage.Droid;
 using MELTAZA.LANLEBEX.StandardControls.Droid;
 using MELTAZA.LANLEBEX.Vienna.Core.Services;
@@ -118,12 +118,13 @@ namespace MELTAZA.LANLEBEX.Cockpit.Droid
         {
             SimpleIoc.Default.Register<ITrace, OBTrace_Droid>();
             SimpleIoc.Default.Register<IDeviceInformationService, DeviceInformationService_Droid>();
+            SimpleIoc.Default.Register<INativeLanguageService, NativeLanguageService_Droid>();
             SimpleIoc.Default.Register<IMetronomeFactory, OBMetronomeFactory>();
             SimpleIoc.Default.Register<IBluetoothClassicManager, BluetoothClassicManager_Droid>();
             // The true argument makes SimpleIoc create this instance at registration instead of on
             // first resolve.
             SimpleIoc.Default.Register<ISystemService, SystemServiceDroid>(true);
-            SimpleIoc.Default.Register<IBluetoothAdapterService, BluetoothAdapterService_Droid>();
+            SimpleIoc.Default.Register<IBluetoothAdapterService>(() => new BluetoothAdapterService_Droid(this));
             SimpleIoc.Default.Register<IDispatcherService, DispatcherService_Droid>();
             SimpleIoc.Default.Register<IDatabaseConnection, DatabaseConnection_Droid>();
             SimpleIoc.Default.Register<IEncryptionService, EncryptionService_Droid>();

@@ -21,6 +21,7 @@ using MELTAZA.LANLEBEX.StandardControls.Dialogs.SelectionDialog;
 using MELTAZA.LANLEBEX.StandardControls.Extensions;
 using MELTAZA.LANLEBEX.StandardControls.Localization;
 using MELTAZA.LANLEBEX.StandardControls.Navigation.MasterDetail;
+using MELTAZA.LANLEBEX.Vienna.Core.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

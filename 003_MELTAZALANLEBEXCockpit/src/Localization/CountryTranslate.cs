@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using System.Reflection;
-using TranslateExtension;
 using Xamarin.Forms.Xaml;
 
 #endregion

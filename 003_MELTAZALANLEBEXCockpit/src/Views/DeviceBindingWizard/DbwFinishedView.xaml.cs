@@ -1,4 +1,3 @@
-using MELTAZA.LANLEBEX.Cockpit.Resources;
 using MELTAZA.LANLEBEX.StandardControls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

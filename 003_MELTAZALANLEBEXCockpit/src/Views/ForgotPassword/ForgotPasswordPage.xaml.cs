@@ -1,7 +1,5 @@
 using MELTAZA.LANLEBEX.Cockpit.Core.ViewModel;
-using MELTAZA.LANLEBEX.Cockpit.Common.Data;
 using MELTAZA.LANLEBEX.Cockpit.Localization;
-using MELTAZA.LANLEBEX.Cockpit.Overlay_Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

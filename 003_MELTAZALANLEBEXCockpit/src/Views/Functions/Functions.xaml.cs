@@ -6,7 +6,6 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.Functions
     using MELTAZA.LANLEBEX.Core.Services;
     using Core.ViewModel.FunctionView;
     using Localization;
-    using Overlay_Pages;
     using Views.StatusBar;
     using Xamarin.Forms;
 

@@ -6,7 +6,6 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.MyModes {
     /// <summary>
     /// MyModesView
     /// </summary>
-    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views\\MyModes\\MyModesView.xaml")]
     [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class MyModesView : global::Xamarin.Forms.ContentView {
         /// <summary>

@@ -8,7 +8,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using System.ComponentModel;
 using MELTAZA.LANLEBEX.Cockpit.Common;
-using MELTAZA.LANLEBEX.Cockpit.Views.InformationExchange;
 
 namespace MELTAZA.LANLEBEX.Cockpit.Views.SignUp
 {

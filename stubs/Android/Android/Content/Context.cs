@@ -41,6 +41,15 @@ namespace Android.Content
         public Permission CheckSelfPermission(string permission) => Permission.Granted;
 
         /// <summary>
+        /// Where the app's SQLite databases of the given name live: "databases" in its files folder
+        /// (the Personal folder).
+        /// </summary>
+        public Java.IO.File GetDatabasePath(string name) =>
+            new Java.IO.File(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "databases", name));
+
+        public void StartActivity(Intent intent) => StartActivity(intent, null);
+
+        /// <summary>
         /// Logs the start; the system's Bluetooth enable dialog is answered with yes.
         /// </summary>
         public void StartActivity(Intent intent, Bundle options)

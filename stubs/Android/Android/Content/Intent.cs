@@ -16,9 +16,17 @@ namespace Android.Content
         private ActivityFlags _flags;
         private Android.Net.Uri _data;
 
+        public const string ActionView = "android.intent.action.VIEW";
+
         public Intent(string action)
         {
             Action = action;
+        }
+
+        public Intent(string action, Android.Net.Uri data)
+            : this(action)
+        {
+            _data = data;
         }
 
         public string Action { get; }

@@ -1,4 +1,4 @@
-// Stand-in for Android's Uri: built from its parts, printed as "scheme:part#fragment".
+// Stand-in for Android's Uri: parsed or built from its parts, printed as "scheme:part#fragment".
 namespace Android.Net
 {
     public class Uri : Java.Lang.Object
@@ -9,6 +9,8 @@ namespace Android.Net
         {
             _text = text;
         }
+
+        public static Uri Parse(string text) => new Uri(text);
 
         public static Uri FromParts(string scheme, string ssp, string fragment) =>
             new Uri(scheme + ":" + ssp + (fragment == null ? string.Empty : "#" + fragment));

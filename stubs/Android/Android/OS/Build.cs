@@ -18,6 +18,11 @@ namespace Android.OS
         {
             public static BuildVersionCodes SdkInt { get; } =
                 (BuildVersionCodes)int.Parse(Environment.GetEnvironmentVariable("ANDROID_SDK_INT") ?? "31");
+
+            /// <summary>
+            /// The Android version, from the setting ANDROID_RELEASE (default "12").
+            /// </summary>
+            public static string Release { get; } = Environment.GetEnvironmentVariable("ANDROID_RELEASE") ?? "12";
         }
     }
 }

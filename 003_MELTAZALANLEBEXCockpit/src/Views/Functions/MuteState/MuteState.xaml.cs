@@ -3,7 +3,6 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.Functions.MuteState
     using Common;
     using MELTAZA.LANLEBEX.Cockpit.Core.ViewModel;
     using Localization;
-    using Overlay_Pages;
     using Xamarin.Forms;
 
     public class MuteState : CockpitBasicPage

@@ -3,7 +3,6 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.Functions.SleepMode
     using Common;
     using Core.ViewModel;
     using Localization;
-    using Overlay_Pages;
     using Xamarin.Forms;
 
     public class SleepMode : CockpitBasicPage

@@ -1,6 +1,5 @@
 namespace MELTAZA.LANLEBEX.Cockpit.Views.Functions.SleepMode
 {
-    using Core.Data;
     using Core.Services;
     using Core.ViewModel;
     using Localization;

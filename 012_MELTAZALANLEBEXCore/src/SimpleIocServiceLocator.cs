@@ -5,7 +5,7 @@ using CommonServiceLocator;
 using GalaSoft.MvvmLight.Ioc;
 
 
-namespace MELTAZA.LANLEBEX.Core.Droid
+namespace MELTAZA.LANLEBEX.Core
 {
     /// <summary>
     /// Serves ServiceLocator.Current from a SimpleIoc container: the SimpleIoc of MvvmLightLibsStd10
