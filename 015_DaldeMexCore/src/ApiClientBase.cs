@@ -28,12 +28,16 @@ namespace DaldeMex.Core
 
         public void ForceNewHttpClient(string baseUrl)
         {
-            // The new client carries no API key header or other default headers from the previous
-            // one.
+            // The new client carries the default headers of the previous one, such as the API key.
+            var previous = client;
             client = new HttpClient
             {
                 BaseAddress = new System.Uri(baseUrl)
             };
+            foreach (var header in previous.DefaultRequestHeaders)
+            {
+                client.DefaultRequestHeaders.TryAddWithoutValidation(header.Key, header.Value);
+            }
         }
 
         protected async Task<string> GetAccessToken()

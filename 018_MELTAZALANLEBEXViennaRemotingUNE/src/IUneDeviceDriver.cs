@@ -195,5 +195,16 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE
         /// </summary>
         bool IsOperatingStateSupported { get; }
 
+        /// <summary>
+        /// "uA" 01 with the selector: 0 reads when the device started its activity monitoring, 1
+        /// starts it now. The device answers with an error while monitoring has not started.
+        /// </summary>
+        Task<DateTime> GetActivityMonitoringStartTimeAsync(byte command, TimeSpan? timeout = null, CancellationToken cancellationToken = default(CancellationToken));
+
+        /// <summary>
+        /// Reads one of the device's activity counters by its index.
+        /// </summary>
+        Task<uint> GetActivityCounterAsync(byte counterIndex, TimeSpan? timeout = null, CancellationToken cancellationToken = default(CancellationToken));
+
     }
 }

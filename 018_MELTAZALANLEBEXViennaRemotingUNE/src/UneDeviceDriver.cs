@@ -522,5 +522,19 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE
         /// False while no config is loaded.
         /// </summary>
         public bool IsOperatingStateSupported => DriverConfig != null && DriverConfig.SupportsOperatingState;
+
+        public Task<DateTime> GetActivityMonitoringStartTimeAsync(byte command, TimeSpan? timeout = null, CancellationToken cancellationToken = default(CancellationToken))
+        {
+            var item = new GetActivityMonitoringStartTimeCommand(command, timeout, cancellationToken);
+            SendSynced(item);
+            return item.Task;
+        }
+
+        public Task<uint> GetActivityCounterAsync(byte counterIndex, TimeSpan? timeout = null, CancellationToken cancellationToken = default(CancellationToken))
+        {
+            var command = new GetActivityCounterCommand(counterIndex, timeout, cancellationToken);
+            SendSynced(command);
+            return command.Task;
+        }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the consent service: agreements of users, agreement documents with their versions
-// and contents (seeded with the app's documents), audit log. Every call needs the API key header
-// and a bearer token.
+// and contents (seeded with the app's documents), audit log. Every call needs the API key header,
+// and all but the reading of documents a bearer token.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,9 +21,13 @@ namespace Cockpit.Backend
             var store = server.Store;
             var consent = app.MapGroup("/api/v1").AddEndpointFilter(async (context, next) =>
             {
+                var request = context.HttpContext.Request;
+                // The published documents are read before anyone signs in (the sign-up page shows
+                // them), so reading them needs the API key alone.
+                var documentRead = HttpMethods.IsGet(request.Method) && request.Path.StartsWithSegments("/api/v1/documents");
                 lock (store)
                 {
-                    if (!server.HasApiKey(context.HttpContext.Request) || server.Authenticate(context.HttpContext.Request) == null)
+                    if (!server.HasApiKey(request) || (!documentRead && server.Authenticate(request) == null))
                     {
                         return Results.Unauthorized();
                     }

@@ -83,6 +83,16 @@ namespace Prosthesis
         public int Beeps { get; private set; }
 
         /// <summary>
+        /// The activity counters, read by index: 0 to 15 are the counters, 16 to 23 the timers.
+        /// </summary>
+        public uint[] ActivityCounters { get; } = new uint[24];
+
+        /// <summary>
+        /// When activity monitoring started, to the hour; null until the app starts it.
+        /// </summary>
+        public DateTime? ActivityMonitoringStart { get; set; }
+
+        /// <summary>
         /// Last service, next service, initial operation and the two check dates, in the order of
         /// the "ua" selector.
         /// </summary>
@@ -260,6 +270,8 @@ namespace Prosthesis
             // Dumps: "di" names the values to dump, ending with FF; "ds" reads them.
             c["di"] = p => Set(true, () => DumpIds = p.TakeWhile(b => b != 0xFF).ToArray());
             c["ds"] = p => DumpIds.Select(DumpValue).ToArray();
+            // Activity monitoring: 01 with 0 reads its start, with 1 starts it; 02 FF reads a counter.
+            c["uA"] = p => p[0] == 1 ? MonitoringStart(p[1] == 1) : p[0] == 2 ? BitConverter.GetBytes(ActivityCounters[p[2]]).Concat(new byte[1]).ToArray() : null;
 
             byte[] Set(bool allowed, Action change)
             {
@@ -270,6 +282,21 @@ namespace Prosthesis
                 change();
                 return empty;
             }
+        }
+
+        /// <summary>
+        /// The start as hour, day, month and the year counted from 2000; null (the error reply)
+        /// while monitoring has not started.
+        /// </summary>
+        private byte[] MonitoringStart(bool start)
+        {
+            if (start)
+            {
+                var now = DateTime.Now;
+                ActivityMonitoringStart = new DateTime(now.Year, now.Month, now.Day, now.Hour, 0, 0);
+            }
+            var at = ActivityMonitoringStart;
+            return at == null ? null : new[] { (byte)at.Value.Hour, (byte)at.Value.Day, (byte)at.Value.Month, (byte)(at.Value.Year - 2000) };
         }
 
         private byte[] Login(byte[] password)

@@ -94,7 +94,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Services
             {
                 try
                 {
-                    var firmwareListResponse = await restClient.GetAsync("cockpit_prosthesis_compatibility_list.json", cancellationToken: cancellationToken);
+                    var firmwareListResponse = await restClient.GetAsync("cockpit_prosthesis_compatibility_list.json", ct: cancellationToken);
                     if (firmwareListResponse != null && firmwareListResponse.IsSuccessStatusCode)
                     {
                         await ReplaceLocalListAsync(firmwareListResponse.Body);

@@ -33,6 +33,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.Services
 			await databaseService.OpenDatabaseAsync(DATABASE_NAME);
 			await databaseService.CreateTableAsync<OBDevice>();
 			await databaseService.CreateTableAsync<AppSettings>();
+			await databaseService.CreateTableAsync<ActivityLog>();
 
 			try
 			{
