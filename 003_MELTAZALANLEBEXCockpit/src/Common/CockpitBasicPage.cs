@@ -21,7 +21,7 @@ using MELTAZA.LANLEBEX.StandardControls.Dialogs.SelectionDialog;
 using MELTAZA.LANLEBEX.StandardControls.Extensions;
 using MELTAZA.LANLEBEX.StandardControls.Localization;
 using MELTAZA.LANLEBEX.StandardControls.Navigation.MasterDetail;
-using MELTAZA.LANLEBEX.Vienna.Core.Services;
+using ISystemService = MELTAZA.LANLEBEX.Vienna.Core.Services.ISystemService;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -1,6 +1,9 @@
 // Stand-in for Xamarin.Forms' Android activity: it holds the loaded Forms application and hands
 // it the activity's life-cycle (start, sleep, resume). The renderer's place is taken by whoever
-// reads Application.MainPage (the launcher prints it).
+// reads Application.MainPage (the launcher prints it); as Android's renderer does, the activity
+// tells the page that comes on top that it appears, and the one it covers that it disappears.
+using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.OS;
 
@@ -9,6 +12,8 @@ namespace Xamarin.Forms.Platform.Android
     public class FormsAppCompatActivity : Activity
     {
         private bool _paused;
+        private Page _shown;
+        private readonly HashSet<Page> _watched = new HashSet<Page>();
 
         public Application Application { get; private set; }
 
@@ -21,7 +26,40 @@ namespace Xamarin.Forms.Platform.Android
         {
             Application = application;
             Application.SetCurrentApplication(application);
+            application.PropertyChanged += (sender, e) => ShowTopPage();
+            application.ModalPushed += (sender, e) => ShowTopPage();
+            application.ModalPopped += (sender, e) => ShowTopPage();
             application.SendStart();
+            ShowTopPage();
+        }
+
+        /// <summary>
+        /// The page on top: the last modal page, else the current page of the menu's detail.
+        /// </summary>
+        private void ShowTopPage()
+        {
+            Page page = Application.MainPage?.Navigation.ModalStack.LastOrDefault() ?? Application.MainPage;
+            if (page is MasterDetailPage menu)
+            {
+                if (_watched.Add(menu))
+                    menu.PropertyChanged += (sender, e) => ShowTopPage();
+                page = menu.Detail;
+            }
+            if (page is NavigationPage navigation)
+            {
+                if (_watched.Add(navigation))
+                {
+                    navigation.Pushed += (sender, e) => ShowTopPage();
+                    navigation.Popped += (sender, e) => ShowTopPage();
+                    navigation.PoppedToRoot += (sender, e) => ShowTopPage();
+                }
+                page = navigation.CurrentPage;
+            }
+            if (page == _shown)
+                return;
+            (_shown as IPageController)?.SendDisappearing();
+            _shown = page;
+            (page as IPageController)?.SendAppearing();
         }
 
         protected override void OnPause()
