@@ -273,6 +273,23 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.ViewModel
 			Devices = new ObservableCollection<OBDevice>(await DeviceService.GetStoredDevicesAsync());
 		}
 
+		/// <summary>
+		/// Makes the device the active one and reads the page's data anew for it.
+		/// </summary>
+		protected async Task SwitchDeviceAsync(OBDevice device)
+		{
+			Busy = true;
+			try
+			{
+				await DeviceService.SetActiveDeviceAsync(device);
+			}
+			finally
+			{
+				Busy = false;
+			}
+			await OnAppearing();
+		}
+
 		protected static void TrackAsyncVoidException(Exception e)
 		{
 			UserMetrics.TrackException(e, new Dictionary<string, string>
@@ -337,23 +354,6 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.ViewModel
 			{
 				TrackAsyncVoidException(e);
 			}
-		}
-
-		/// <summary>
-		/// Makes the device the active one and reads the page's data anew for it.
-		/// </summary>
-		protected async Task SwitchDeviceAsync(OBDevice device)
-		{
-			Busy = true;
-			try
-			{
-				await DeviceService.SetActiveDeviceAsync(device);
-			}
-			finally
-			{
-				Busy = false;
-			}
-			await OnAppearing();
 		}
 	}
 }
