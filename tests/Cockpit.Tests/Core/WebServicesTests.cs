@@ -61,10 +61,20 @@ namespace Cockpit.Tests.Core
         private async Task StartAsync(Func<Task> startDeviceServices)
         {
             await startDeviceServices();
-            await phone.Run(async () =>
+            SimpleIoc.Default.Register<IDeviceInformationService>(() => new AppInformation());
+            SimpleIoc.Default.Register<IDeviceCompatibilityService, DeviceCompatibilityService>();
+            await RegisterWebServicesAsync(phone);
+        }
+
+        /// <summary>
+        /// The web services as App registers them, after the device services, the platform's
+        /// information and the compatibility service.
+        /// </summary>
+        internal static Task RegisterWebServicesAsync(CorePhone phone)
+        {
+            return phone.Run(async () =>
             {
                 var ioc = SimpleIoc.Default;
-                ioc.Register<IDeviceInformationService>(() => new AppInformation());
                 ioc.Register<IRegistrationService, WebRegistrationService>();
                 ioc.Register<IConsentHandlingService, ConsentHandlingService>();
                 ioc.Register<IActivityDataService, ActivityDataService>();
@@ -77,7 +87,6 @@ namespace Cockpit.Tests.Core
                 ioc.Register<IFeaturesManager, FeaturesManager>();
                 ioc.Register<IDeviceDataServiceConfig, DeviceDataServiceConfig>();
                 ioc.Register<IDeviceDataService, DeviceDataService>();
-                ioc.Register<IDeviceCompatibilityService, DeviceCompatibilityService>();
                 ioc.Register<IConnectionManager, ConnectionManager>(true);
                 ioc.Register<IEnvironmentConfig, EnvironmentConfig>();
                 ioc.Register<IEnvironmentService, EnvironmentService>();

@@ -18,7 +18,8 @@ namespace Cockpit.Tests.ViewModels
     /// <summary>
     /// What the app (003) and its activity (006) give the view models, and the user at its
     /// dialogs: texts shown by their keys, navigation and dialogs recorded, the input dialog
-    /// answered with <see cref="Input"/>, every device compatible.
+    /// answered with <see cref="Input"/>, every consent and invitation accepted, every device
+    /// compatible.
     /// </summary>
     internal sealed class AppDouble : ITranslationService, IOBNavigationService, IOBDialogService, IDeviceCompatibilityService,
         ISystemService, IDeviceInformationService
@@ -48,28 +49,41 @@ namespace Cockpit.Tests.ViewModels
         public string CurrentPageKey { get; private set; }
         public bool SingleInstanceNavigation { get; set; }
         public Dictionary<string, Type> Pages { get; set; }
-        public object Parameter => null;
+        public object Parameter { get; private set; }
         public Task NavigateTo(string pageKey) => Show(CurrentPageKey = pageKey);
-        public Task NavigateTo(string pageKey, object parameter) => throw new NotSupportedException();
+        public Task NavigateTo(string pageKey, object parameter)
+        {
+            Parameter = parameter;
+            return NavigateTo(pageKey);
+        }
         public Task GoBack() => Show("back");
         public void SetSideMenuNavigationState(string pageKey, SideMenuNavigationState state) => throw new NotSupportedException();
         public SideMenuNavigationState GetSideMenuNavigationState(string pageKey) => throw new NotSupportedException();
 
         /// <summary>
-        /// The input dialog takes <see cref="Input"/> and is confirmed.
+        /// The input dialog takes <see cref="Input"/> and is confirmed; a consent is accepted.
         /// </summary>
         public Task<DialogResult> ShowCustomDialogWithViewModel(string dialogKey, object viewModel, params object[] parameters)
         {
+            Shown.Add(dialogKey);
+            if (viewModel is ConsentLayoutViewModel consent)
+            {
+                consent.IsConsentAccepted = true;
+                return Task.FromResult(DialogResult.Accepted);
+            }
             var input = (OBDialogInputViewModel)viewModel;
             input.Input = Input;
             input.Ok.Execute(null);
-            Shown.Add(dialogKey);
             return Task.FromResult(DialogResult.Continue);
         }
 
         public Task ShowError(string message, string title, string buttonText, Action afterHideCallback) => Show(message);
         public Task<DialogResult> ShowCustomDialog(string dialogKey) => throw new NotSupportedException();
-        public Task<DialogResult> ShowCustomDialog(string dialogKey, params object[] parameters) => throw new NotSupportedException();
+        public Task<DialogResult> ShowCustomDialog(string dialogKey, params object[] parameters)
+        {
+            Shown.Add(dialogKey);
+            return Task.FromResult(DialogResult.Yes);
+        }
         public Task<SelectionDialogResult> ShowSelectionDialog(IList itemSource, string title, string okButtonText, string cancelButtonText, object preSelectedItem = null,
             string displayMemberPath = null, bool okButtonIsLight = false, bool cancelButtonIsLight = true, string description = "", bool useSearchBar = false,
             bool useOkButtonOnly = false, bool selectionRequired = false, string searchBarPlaceHolder = "") => throw new NotSupportedException();
@@ -79,7 +93,7 @@ namespace Cockpit.Tests.ViewModels
         public void CloseDialog() => throw new NotSupportedException();
         public Task ShowError(Exception error, string title, string buttonText, Action afterHideCallback) => throw new NotSupportedException();
         public Task ShowMessage(string message, string title) => throw new NotSupportedException();
-        public Task ShowMessage(string message, string title, string buttonText, Action afterHideCallback) => throw new NotSupportedException();
+        public Task ShowMessage(string message, string title, string buttonText, Action afterHideCallback) => Show(message);
         public Task<bool> ShowMessage(string message, string title, string buttonConfirmText, string buttonCancelText, Action<bool> afterHideCallback)
             => throw new NotSupportedException();
         public Task ShowMessageBox(string message, string title) => throw new NotSupportedException();
