@@ -24,8 +24,7 @@ namespace Cockpit.Launcher
             var prosthesis = new ProsthesisDevice();
             BluetoothAdapter.DefaultAdapter.AddRemoteDevice(prosthesis.Settings.BluetoothName, prosthesis.Settings.Address, prosthesis.Serve);
 
-            // The app's activity: new MELTAZA.LANLEBEX.Cockpit.Droid.MainActivity() once 006 builds.
-            FormsAppCompatActivity activity = new PlaceholderActivity();
+            FormsAppCompatActivity activity = new MELTAZA.LANLEBEX.Cockpit.Droid.MainActivity();
             activity.PerformCreate(null);
             activity.PerformResume();
 

@@ -21,6 +21,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.AccountManagement
 
             var email = new OBLabel { Type = OBLabel.LabelType.Body };
             email.SetBinding(Label.TextProperty, nameof(AccountManagementViewModel.Email));
+            email.SetBinding(IsVisibleProperty, nameof(AccountManagementViewModel.IsLoggedIn));
 
             Title = AppTranslate.Translate("nav_account_management");
             IsRoot = true;
