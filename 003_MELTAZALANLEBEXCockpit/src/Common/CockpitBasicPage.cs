@@ -21,6 +21,7 @@ using MELTAZA.LANLEBEX.StandardControls.Dialogs.SelectionDialog;
 using MELTAZA.LANLEBEX.StandardControls.Extensions;
 using MELTAZA.LANLEBEX.StandardControls.Localization;
 using MELTAZA.LANLEBEX.StandardControls.Navigation.MasterDetail;
+using ISystemService = MELTAZA.LANLEBEX.Vienna.Core.Services.ISystemService;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
