@@ -5,13 +5,14 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using Android.OS;
+using Xamarin.Forms.Platform.Android;
 using Stopwatch = System.Diagnostics.Stopwatch;
 
 namespace Cockpit.Launcher
 {
     public class Phone
     {
-        public const string Commands = "Commands: tap N, type N TEXT, menu, back, sleep, resume, wait TEXT, quit; an empty line shows the screen again.";
+        public const string Commands = "Commands: tap N (or tap TEXT), type N TEXT, menu, back, sleep, resume, wait TEXT, quit; an empty line shows the screen again.";
 
         /// <summary>
         /// The app has settled when the main thread answers at once and the screen stays the same
@@ -25,7 +26,7 @@ namespace Cockpit.Launcher
 
         private readonly Looper mainLooper;
         private readonly Activity activity;
-        private readonly Screen screen = new Screen();
+        private readonly Screen screen;
 
         /// <summary>
         /// Without an activity, sleep and resume are not available.
@@ -34,6 +35,7 @@ namespace Cockpit.Launcher
         {
             this.mainLooper = mainLooper;
             this.activity = activity;
+            screen = new Screen((activity as FormsAppCompatActivity)?.Alerts);
         }
 
         /// <summary>
@@ -101,6 +103,8 @@ namespace Cockpit.Launcher
                     return null;
                 case "tap" when numbered:
                     return OnMain(() => screen.Tap(number));
+                case "tap" when rest != "":
+                    return OnMain(() => screen.Tap(rest));
                 case "type" when numbered:
                     return OnMain(() => screen.Type(number, space < 0 ? "" : rest.Substring(space + 1)));
                 case "menu":

@@ -1,6 +1,7 @@
 // Stands in for the Android renderer and the phone's screen: it reads the visible page of the
 // running Xamarin.Forms application as plain text, one element a line ("[N] Kind: text"), and
-// carries out a user's tap or typing on a numbered element. Its members run on the main thread.
+// carries out a user's tap or typing on a numbered element; it shows the alerts that pages ask
+// for. Its members run on the main thread.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,6 +34,15 @@ namespace Cockpit.Launcher
 
         private readonly List<string> lines = new List<string>();
         private readonly List<Target> targets = new List<Target>();
+        private readonly List<AlertArguments> alerts;
+
+        /// <summary>
+        /// Shows the alerts the activity took (Page.DisplayAlert), the last on top.
+        /// </summary>
+        public Screen(List<AlertArguments> alerts = null)
+        {
+            this.alerts = alerts ?? new List<AlertArguments>();
+        }
 
         /// <summary>
         /// The page on top: the last modal page, else the current page of the menu's detail.
@@ -59,6 +69,21 @@ namespace Cockpit.Launcher
                 return "(no page)";
             string title = (page as BasicPage)?.NavigationBar.Title;
             lines.Add("Title: " + (string.IsNullOrEmpty(title) ? page.Title : title));
+            // An alert covers everything until one of its buttons is tapped.
+            AlertArguments alert = alerts.LastOrDefault();
+            if (alert != null)
+            {
+                lines.Add("Alert:");
+                Add("Label", alert.Title, null, null);
+                Add("Label", alert.Message, null, null);
+                foreach (var (text, result) in new[] { (alert.Accept, true), (alert.Cancel, false) }.Where(button => button.Item1 != null))
+                    Add("Button", text, null, () =>
+                    {
+                        alerts.Remove(alert);
+                        alert.SetResult(result);
+                    });
+                return string.Join("\n", lines);
+            }
             if (application.MainPage is MasterDetailPage menu && menu.IsPresented)
             {
                 lines.Add("Menu:");
@@ -76,6 +101,20 @@ namespace Cockpit.Launcher
                 return error ?? $"[{number}] cannot be tapped.";
             target.Tap();
             return null;
+        }
+
+        /// <summary>
+        /// Taps the first element that can be tapped and shows the text, as the last Read numbered them.
+        /// </summary>
+        public string Tap(string text)
+        {
+            foreach (Match line in Regex.Matches(string.Join("\n", lines), @"^\[(\d+)\] [^:\n]+: (.*)$", RegexOptions.Multiline))
+            {
+                int number = int.Parse(line.Groups[1].Value);
+                if (line.Groups[2].Value.Contains(text) && targets[number - 1].Tap != null)
+                    return Tap(number);
+            }
+            return $"Nothing that can be tapped shows \"{text}\".";
         }
 
         public string Type(int number, string text)
@@ -131,11 +170,14 @@ namespace Cockpit.Launcher
                 return;
             if (element is InfoBarMaster)
                 area = Area.InfoBar;
-            // A tappable view reads as its labels; one that holds a button is tapped through it.
+            // A tappable view reads as its labels, an empty one laid over others as its parent's
+            // labels; one that holds a button is tapped through it.
             TapGestureRecognizer tap = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
             if (tap != null && !All(element, false).Any(e => e is Button))
             {
                 string text = LabelText(element);
+                if (text == "" && !(element is Label) && ((IElementController)element).LogicalChildren.Count == 0 && element.Parent != null)
+                    text = LabelText(element.Parent);
                 Add(area == Area.InfoBar ? "Info" : "Tap", text == "" ? Name(element) : text, element, () => tap.SendTapped((View)element));
                 labelsRead = true;
             }
@@ -151,8 +193,8 @@ namespace Cockpit.Launcher
                     return;
                 case Button button:
                     PropertyInfo isChecked = button.GetType().GetProperty("IsChecked");
-                    if (isChecked?.PropertyType == typeof(bool))
-                        Add("CheckBox", ((bool)isChecked.GetValue(button) ? "[x] " : "[ ] ") + button.Text, button, ((IButtonController)button).SendClicked);
+                    if (isChecked?.PropertyType == typeof(bool) || isChecked?.PropertyType == typeof(bool?))
+                        Add("CheckBox", ((bool?)isChecked.GetValue(button) == true ? "[x] " : "[ ] ") + button.Text, button, ((IButtonController)button).SendClicked);
                     else
                         Add(area == Area.Menu ? "Line" : "Button", string.IsNullOrEmpty(button.Text) ? Name(button) : button.Text, button, ((IButtonController)button).SendClicked);
                     return;

@@ -1,11 +1,13 @@
 // Stand-in for Xamarin.Forms' Android activity: it holds the loaded Forms application and hands
 // it the activity's life-cycle (start, sleep, resume). The renderer's place is taken by whoever
 // reads Application.MainPage (the launcher prints it); as Android's renderer does, the activity
-// tells the page that comes on top that it appears, and the one it covers that it disappears.
+// tells the page that comes on top that it appears, and the one it covers that it disappears,
+// and it takes the pages' alert requests.
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.OS;
+using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -17,6 +19,12 @@ namespace Xamarin.Forms.Platform.Android
 
         public Application Application { get; private set; }
 
+        /// <summary>
+        /// The alerts the pages asked for (Page.DisplayAlert) that are not answered yet, the last
+        /// on top; whoever stands in for the renderer shows them and answers with SetResult.
+        /// </summary>
+        public List<AlertArguments> Alerts { get; } = new List<AlertArguments>();
+
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -26,6 +34,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             Application = application;
             Application.SetCurrentApplication(application);
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) => Alerts.Add(alert));
             application.PropertyChanged += (sender, e) => ShowTopPage();
             application.ModalPushed += (sender, e) => ShowTopPage();
             application.ModalPopped += (sender, e) => ShowTopPage();
@@ -39,6 +48,9 @@ namespace Xamarin.Forms.Platform.Android
         private void ShowTopPage()
         {
             Page page = Application.MainPage?.Navigation.ModalStack.LastOrDefault() ?? Application.MainPage;
+            // The renderer enables the main page it shows; the alerts it asked for are sent then.
+            if (Application.MainPage != null)
+                Application.MainPage.IsPlatformEnabled = true;
             if (page is MasterDetailPage menu)
             {
                 if (_watched.Add(menu))

@@ -2,10 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Android.OS;
 using Cockpit.Launcher;
-using Cockpit.Tests.Api;
-using Cockpit.Tests.Core;
+using Cockpit.Tests.EndToEnd;
 using Cockpit.Tests.UI;
 using GalaSoft.MvvmLight.Ioc;
 using MELTAZA.LANLEBEX.Bluetooth;
@@ -17,57 +15,38 @@ using MELTAZA.LANLEBEX.Cockpit.Droid.Services;
 using MELTAZA.LANLEBEX.Core.Services;
 using MELTAZA.LANLEBEX.StandardControls.Localization;
 using MELTAZA.LANLEBEX.Vienna.Core.Services;
-using SQLite;
 using Xunit;
 
 namespace Cockpit.Tests.App
 {
     /// <summary>
-    /// The app as the launcher starts it: MainActivity created on the Android stand-in, on a phone
-    /// whose app folders are new for each test (the Droid database lives in the Personal folder,
-    /// $HOME/Documents here).
+    /// The app as the launcher starts it (<see cref="LaunchedApp"/>), on its first start.
     /// </summary>
     [Collection(MainLooperCollection.Name)]
     public sealed class AppTests : IDisposable
     {
         private readonly MainLooperFixture main;
-        private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
-        private readonly string home = Environment.GetEnvironmentVariable("HOME");
-        private readonly string appData = Environment.GetEnvironmentVariable("COCKPIT_APP_DATA");
-        private MainActivity activity;
-        private Phone phone;
+        private readonly LaunchedApp launched;
 
         public AppTests(MainLooperFixture main)
         {
             this.main = main;
-            _ = ApiFixture.Backend;
-            Directory.CreateDirectory(Path.Combine(folder, "Documents"));
-            Environment.SetEnvironmentVariable("HOME", folder);
-            Environment.SetEnvironmentVariable("COCKPIT_APP_DATA", folder);
+            launched = new LaunchedApp(main);
         }
 
         private static T Get<T>() => SimpleIoc.Default.GetInstance<T>();
 
-        /// <summary>
-        /// Creates the activity as Android does and waits until the app shows its first page.
-        /// </summary>
+        private Phone phone => launched.Phone;
+
+        private MainActivity activity => launched.Activity;
+
         private async Task<MELTAZA.LANLEBEX.Cockpit.App> StartAsync()
         {
-            SimpleIoc.Default.Reset();
-            activity = new MainActivity();
-            phone = new Phone(Looper.MainLooper, activity);
-            activity.PerformCreate(null);
-            for (var deadline = DateTime.Now.AddSeconds(20); DateTime.Now < deadline; await Task.Delay(50))
-            {
-                var started = await main.Run(() => Task.FromResult(activity.Application is MELTAZA.LANLEBEX.Cockpit.App app
-                    && app.NavigationService?.CurrentPageKey != null && Screen.CurrentPage(app) is MELTAZA.LANLEBEX.Cockpit.Common.CockpitBasicPage ? app : null));
-                if (started != null)
-                    return started;
-            }
-            throw new TimeoutException("The app did not show a page.");
+            await launched.StartAsync(firstStartAnswered: false);
+            return launched.App;
         }
 
-        private static string PageKey => Get<IOBNavigationService>().CurrentPageKey;
+        private static string PageKey => LaunchedApp.PageKey;
 
         [Fact]
         public async Task WithoutAStoredDeviceTheAppStartsOnTheHomePageWithItsServicesDatabaseLanguagesAndMenu()
@@ -76,7 +55,7 @@ namespace Cockpit.Tests.App
 
             Assert.IsType<SystemServiceDroid>(Get<ISystemService>());
             Assert.IsType<BluetoothAdapterService_Droid>(Get<IBluetoothAdapterService>());
-            Assert.True(File.Exists(Path.Combine(folder, "Documents", DatabaseConfiguration.DATABASE_NAME + ".db3")));
+            Assert.True(File.Exists(Path.Combine(launched.Folder, "files", DatabaseConfiguration.DATABASE_NAME + ".db3")));
             Assert.Equal(12, Get<ILocalize>().LanguageListGet().Count);
             Assert.Equal(new[] { "My component", "Activity", "General" }, await main.Run(() => Task.FromResult(app.SectionLabels.Select(label => label.Text).ToArray())));
             Assert.Equal("HOME_PAGE", PageKey);
@@ -85,31 +64,22 @@ namespace Cockpit.Tests.App
         }
 
         [Fact]
-        public async Task WithTheBoundDeviceStoredTheAppStartsOnMyModes()
+        public async Task WithTheBoundDeviceStoredTheAppStartsOnMyModesOnline()
         {
-            await StartAsync();
-            // Bound as the binding wizard does, then the app is closed and started again.
-            using (var prosthesis = new CorePhone(main))
-            {
-                await prosthesis.BindAsync();
-                activity.PerformPause();
-                await StartAsync();
-                Assert.Equal("MYMODES_PAGE", PageKey);
-            }
+            await launched.StartAsync();
+            await launched.BindThroughWizardAsync();
+            await launched.RestartAsync();
+            Assert.Equal("MYMODES_PAGE", PageKey);
+            await LaunchedApp.Until(() => Get<ICockpitDeviceService>().AppIsOnline);
         }
 
         [Fact]
         public async Task AMenuLineOpensItsPageWithItsViewModelAndTexts()
         {
-            await StartAsync();
-            var settings = Get<ISettingsService>();
-            settings.SelectedLanguage = "en";
-            settings.SelectedCountryCode = "DE";
-            settings.AppUsageConsentAccepted = true;
-            await settings.SaveChangesAsync();
+            await launched.StartAsync();
 
             phone.Execute("menu");
-            var screen = phone.Execute("tap 9");
+            var screen = phone.Execute("tap About");
 
             Assert.Equal("IMPRINT_INFO", PageKey);
             Assert.StartsWith("Title: About\n[1] Label: About\n[2] Label: App language\n[3] Label: English\n[4] Label: Country\n[5] Label: Germany\n", screen);
@@ -129,14 +99,6 @@ namespace Cockpit.Tests.App
             Assert.Contains("Line: Komponenten verwalten\n", screen);
         }
 
-        public void Dispose()
-        {
-            activity?.PerformPause();
-            main.Run(() => { }).Wait();
-            SQLiteAsyncConnection.ResetPool();
-            Environment.SetEnvironmentVariable("HOME", home);
-            Environment.SetEnvironmentVariable("COCKPIT_APP_DATA", appData);
-            Directory.Delete(folder, true);
-        }
+        public void Dispose() => launched.Dispose();
     }
 }

@@ -1,7 +1,11 @@
 // Stand-in for Android's Activity: the screen that Android creates, starts, pauses and resumes.
 // The Perform* methods are what the Android system calls; they run on the main looper. Every
-// permission asked for is granted, and the answer comes back on the main looper.
+// permission asked for is granted, and the answer comes back on the main looper. Its creation
+// gives the app its private files folder, "files" in the app's data folder (the setting
+// COCKPIT_APP_DATA, else "Cockpit" under the user's local application data), as the Personal
+// folder, where Android's Personal folder lies.
 using System;
+using System.IO;
 using System.Linq;
 using Android.Content;
 using Android.Content.PM;
@@ -46,7 +50,15 @@ namespace Android.App
         public void StartActivityForResult(Intent intent, int requestCode) =>
             Log.Info("ActivityManager", "START " + intent + " for result " + requestCode);
 
-        public void PerformCreate(Bundle savedInstanceState) => RunOnMainLooper(() => OnCreate(savedInstanceState));
+        public void PerformCreate(Bundle savedInstanceState)
+        {
+            string data = System.Environment.GetEnvironmentVariable("COCKPIT_APP_DATA");
+            if (string.IsNullOrEmpty(data))
+                data = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData, System.Environment.SpecialFolderOption.Create), "Cockpit");
+            // .NET reads the Personal folder from XDG_DOCUMENTS_DIR when it is set and exists.
+            System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Directory.CreateDirectory(Path.Combine(data, "files")).FullName);
+            RunOnMainLooper(() => OnCreate(savedInstanceState));
+        }
 
         public void PerformPause() => RunOnMainLooper(OnPause);
 
