@@ -170,13 +170,14 @@ namespace Cockpit.Launcher
                 return;
             if (element is InfoBarMaster)
                 area = Area.InfoBar;
-            // A tappable view reads as its labels, an empty one laid over others as its parent's
-            // labels; one that holds a button is tapped through it.
+            // A tappable view reads as its labels, an empty one laid over others without a name
+            // of its own as their labels (its parent's); one that holds a button is tapped
+            // through it.
             TapGestureRecognizer tap = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
             if (tap != null && !All(element, false).Any(e => e is Button))
             {
                 string text = LabelText(element);
-                if (text == "" && !(element is Label) && ((IElementController)element).LogicalChildren.Count == 0 && element.Parent != null)
+                if (text == "" && string.IsNullOrEmpty(element.AutomationId) && !(element is Label) && ((IElementController)element).LogicalChildren.Count == 0 && element.Parent != null)
                     text = LabelText(element.Parent);
                 Add(area == Area.InfoBar ? "Info" : "Tap", text == "" ? Name(element) : text, element, () => tap.SendTapped((View)element));
                 labelsRead = true;

@@ -87,12 +87,12 @@ namespace Cockpit.Tests.App
         }
 
         [Fact]
-        public async Task ChoosingALanguageRetitlesTheMenuLines()
+        public async Task ChoosingALanguageRetitlesTheMenuLinesAndThePage()
         {
             await StartAsync();
             phone.Execute("wait Item: Deutsch");
             phone.Execute("tap 3");
-            phone.Execute("tap 14");
+            Assert.StartsWith("Title: Willkommen\n", phone.Execute("tap 14"));
 
             var screen = phone.Execute("menu");
             Assert.Contains("[2] Section: Meine Komponente\n[3] Line: Meine Modi (disabled)", screen);

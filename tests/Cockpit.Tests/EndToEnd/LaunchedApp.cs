@@ -15,7 +15,6 @@ using MELTAZA.LANLEBEX.Cockpit.Core.ViewModel.DeviceBindingWizard;
 using MELTAZA.LANLEBEX.Cockpit.Droid;
 using MELTAZA.LANLEBEX.Core.Services;
 using Prosthesis;
-using SQLite;
 using Xamarin.Forms;
 using Xunit;
 
@@ -41,6 +40,8 @@ namespace Cockpit.Tests.EndToEnd
         {
             this.main = main;
             _ = ApiFixture.Backend;
+            // No service is due, so the info bar stays free for what a test makes happen.
+            Prosthesis.ServiceDates[1] = DateTime.Today.AddYears(1);
             BluetoothAdapter.DefaultAdapter.AddRemoteDevice(Prosthesis.Settings.BluetoothName, Prosthesis.Settings.Address, Prosthesis.Serve);
             Environment.SetEnvironmentVariable("COCKPIT_APP_DATA", Folder);
         }
@@ -68,11 +69,7 @@ namespace Cockpit.Tests.EndToEnd
         /// </summary>
         public async Task StartAsync(bool firstStartAnswered = true)
         {
-            // On the main thread, after what the last activity left there.
-            await Run(() => SimpleIoc.Default.Reset());
-            Activity = new MainActivity();
-            Phone = new Phone(Looper.MainLooper, Activity);
-            Activity.PerformCreate(null);
+            await LaunchAsync();
             await Until(() => Run(() => Activity.Application is MELTAZA.LANLEBEX.Cockpit.App app && app.NavigationService?.CurrentPageKey != null
                 && Screen.CurrentPage(app) is CockpitBasicPage).Result);
             ((MELTAZA.LANLEBEX.Vienna.Core.Services.DevicePollingService)Get<ICockpitDevicePollingService>()).PollingInterval = 100;
@@ -89,6 +86,18 @@ namespace Cockpit.Tests.EndToEnd
                     return 0;
                 });
             }
+        }
+
+        /// <summary>
+        /// Creates the activity as Android does, with the phone that the user holds.
+        /// </summary>
+        public async Task LaunchAsync()
+        {
+            // On the main thread, after what the last activity left there.
+            await Run(() => SimpleIoc.Default.Reset());
+            Activity = new MainActivity();
+            Phone = new Phone(Looper.MainLooper, Activity);
+            Activity.PerformCreate(null);
         }
 
         /// <summary>
@@ -174,10 +183,22 @@ namespace Cockpit.Tests.EndToEnd
                 main.Run(() => { }).Wait();
                 Until(() => !SimpleIoc.Default.IsRegistered<ICockpitBluetoothService>() || Get<ICockpitBluetoothService>().ConnectionState == BluetoothState.Disconnected).Wait();
             }
-            SQLiteAsyncConnection.ResetPool();
             Environment.SetEnvironmentVariable("COCKPIT_APP_DATA", appData);
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", documents);
-            Directory.Delete(Folder, true);
+            // The app's databases stay in SQLite's pool: closing them could cut short a write the
+            // app still makes, and that write may put a file in the folder being deleted.
+            Until(() =>
+            {
+                try
+                {
+                    Directory.Delete(Folder, true);
+                    return true;
+                }
+                catch (IOException)
+                {
+                    return false;
+                }
+            }).Wait();
         }
     }
 }

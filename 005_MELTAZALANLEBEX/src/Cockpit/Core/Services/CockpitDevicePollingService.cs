@@ -60,7 +60,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.Services
 				var charging = await driver.GetDeviceChargingAsync(timeout, token);
 				var operatingState = driver.IsOperatingStateSupported ? await driver.GetOperatingStateAsync(timeout, token) : null;
 				var modeIndex = await driver.GetModeAsync(timeout, token);
-				DeviceStateMessage = GetDeviceStateMessage(charging, operatingState, bluetoothService.ConnectedDevice?.NextService);
+				DeviceStateMessage = GetDeviceStateMessage(charging, operatingState, bluetoothService.ConnectedDevice?.NextService, BatteryPercentage);
 				OnDeviceStateUpdated(CurrentValues(modeIndex));
 			}
 			catch (OperationCanceledException)
@@ -93,10 +93,11 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.Services
 		}
 
 		/// <summary>
-		/// The most urgent message: an error, charging, a warning, a service due, then one due
-		/// soon.
+		/// The most urgent message: an error, charging, an empty battery, a warning, a low battery
+		/// (at or below the level from which the pages remind of charging), a service due, then
+		/// one due soon.
 		/// </summary>
-		private static DeviceStateMessage GetDeviceStateMessage(DeviceChargingCommandResult charging, OperatingState operatingState, DateTime? nextService)
+		private static DeviceStateMessage GetDeviceStateMessage(DeviceChargingCommandResult charging, OperatingState operatingState, DateTime? nextService, int battery)
 		{
 			var errorState = operatingState?.ErrorState ?? charging.DeviceErrorState;
 			if (errorState == DeviceErrorState.Error || errorState == DeviceErrorState.SeriousError)
@@ -107,9 +108,17 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.Services
 			{
 				return DeviceStateMessage.Charging;
 			}
+			if (battery == 0)
+			{
+				return DeviceStateMessage.BatteryCritical;
+			}
 			if (errorState == DeviceErrorState.Warning)
 			{
 				return DeviceStateMessage.WarningErrorState;
+			}
+			if (battery > 0 && battery <= ViewModel.BasicPageViewModel.UPPER_GX4_BATTERY_LOW_REMINDER_THRESHOLD)
+			{
+				return DeviceStateMessage.BatteryWarning;
 			}
 			if (nextService.HasValue && nextService.Value > DateTime.MinValue)
 			{

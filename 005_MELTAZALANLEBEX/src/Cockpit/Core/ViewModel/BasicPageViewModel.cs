@@ -22,10 +22,11 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.ViewModel
 	public class BasicPageViewModel : ViewModelBase
 	{
 		/// <summary>
-		/// Battery levels, in percent, at or below which a GeniumX4 reminds of charging.
+		/// Battery levels, in percent, at or below which a GeniumX4 reminds of charging; the
+		/// polling service warns of the battery from the upper one.
 		/// </summary>
 		private const int LOWER_GX4_BATTERY_LOW_REMINDER_THRESHOLD = 10;
-		private const int UPPER_GX4_BATTERY_LOW_REMINDER_THRESHOLD = 20;
+		internal const int UPPER_GX4_BATTERY_LOW_REMINDER_THRESHOLD = 20;
 
 		private bool busy;
 		private string busyText;

@@ -25,9 +25,9 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.ViewModel
 			this.slider = slider;
 			this.deviceService = deviceService;
 			adjustedMarkerOffset = slider.Adj;
-			IncreaseCommand = new RelayCommand(OnIncrease, () => CanAdjustTo(slider.Adj + slider.Stp));
-			DecreaseCommand = new RelayCommand(OnDecrease, () => CanAdjustTo(slider.Adj - slider.Stp));
-			ResetCommand = new RelayCommand(OnReset, () => !Busy && slider.Adj != 0);
+			IncreaseCommand = new RelayCommand(OnIncrease, () => CanAdjustTo(slider.Adj + slider.Stp), keepTargetAlive: true);
+			DecreaseCommand = new RelayCommand(OnDecrease, () => CanAdjustTo(slider.Adj - slider.Stp), keepTargetAlive: true);
+			ResetCommand = new RelayCommand(OnReset, () => !Busy && slider.Adj != 0, keepTargetAlive: true);
 		}
 
 		public string Title => slider.Name;
@@ -60,10 +60,13 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.ViewModel
 		/// </summary>
 		public bool IsOutOfBounds => slider.Act < slider.Min || slider.Act > slider.Max;
 
+		/// <summary>
+		/// The settings view binds it both ways, so its setter is public.
+		/// </summary>
 		public int AdjustedMarkerOffset
 		{
 			get { return adjustedMarkerOffset; }
-			private set { Set(ref adjustedMarkerOffset, value); }
+			set { Set(ref adjustedMarkerOffset, value); }
 		}
 
 		/// <summary>
