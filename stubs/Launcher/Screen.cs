@@ -104,7 +104,8 @@ namespace Cockpit.Launcher
         }
 
         /// <summary>
-        /// Taps the first element that can be tapped and shows the text, as the last Read numbered them.
+        /// Taps the first element that can be tapped and shows the text, among those the last Read
+        /// numbered.
         /// </summary>
         public string Tap(string text)
         {

@@ -1,9 +1,9 @@
 // Stand-in for Android's Activity: the screen that Android creates, starts, pauses and resumes.
 // The Perform* methods are what the Android system calls; they run on the main looper. Every
 // permission asked for is granted, and the answer comes back on the main looper. Its creation
-// gives the app its private files folder, "files" in the app's data folder (the setting
-// COCKPIT_APP_DATA, else "Cockpit" under the user's local application data), as the Personal
-// folder, where Android's Personal folder lies.
+// makes the app's private files folder, "files" in the app's data folder (the setting
+// COCKPIT_APP_DATA, else "Cockpit" under the user's local application data), and makes it the
+// Personal folder, as it is on Android.
 using System;
 using System.IO;
 using System.Linq;
