@@ -550,7 +550,8 @@ namespace MELTAZA.LANLEBEX.Cockpit
             SimpleIoc.Default.Register<IDeviceDataServiceConfig, DeviceDataServiceConfig>();
             SimpleIoc.Default.Register<IDeviceDataService, DeviceDataService>();
 
-            SimpleIoc.Default.Register<IDeviceCompatibilityService, DeviceCompatibilityService>();
+            // Created immediately, so it hears the start and downloads the list then.
+            SimpleIoc.Default.Register<IDeviceCompatibilityService, DeviceCompatibilityService>(true);
 
             SimpleIoc.Default.Register<IConnectionManager, ConnectionManager>(true);
 

@@ -1,5 +1,5 @@
 // Stand-in for the device data service (consent, upload), the environment service and the
-// download host of the device compatibility list.
+// download host of the device compatibility list, the help document and the privacy notice.
 using System;
 using System.IO;
 using System.Text;
@@ -102,6 +102,12 @@ namespace Cockpit.Backend
                     Name = LOCAL_ENVIRONMENT, AuthServiceBaseUrl = server.BaseUrl, ConsentServiceBaseUrl = server.BaseUrl, DeviceDataServiceBaseUrl = server.BaseUrl
                 });
             });
+
+            // The instructions for use that the help page downloads: the English ones for every
+            // language; and the privacy notice that the app usage consent links to.
+            app.MapGet("/help/{language}.pdf", (string language) => Results.Stream(typeof(DeviceApi).Assembly.GetManifestResourceStream("help.pdf"), "application/pdf"));
+            app.MapGet("/privacy/{language}", (string language) => Results.Text(
+                "<html><body><h1>Privacy notice</h1><p>The app records anonymously how it is used, if you agree.</p></body></html>", "text/html", Encoding.UTF8));
 
             // The same list for every app version.
             app.MapGet("/compatibility/{appVersion}/cockpit_prosthesis_compatibility_list.json", (string appVersion) =>

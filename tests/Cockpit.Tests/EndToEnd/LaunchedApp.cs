@@ -85,6 +85,8 @@ namespace Cockpit.Tests.EndToEnd
                     settings.SelectedCountryCode = "DE";
                     settings.AppUsageConsentAccepted = true;
                     await settings.SaveChangesAsync();
+                    // As the country prompt does once the country is chosen.
+                    await Get<IBackgroundService>().CheckActivityMonitoringAvailability();
                     await Get<IOBNavigationService>().NavigateTo(PageKey);
                     return 0;
                 });

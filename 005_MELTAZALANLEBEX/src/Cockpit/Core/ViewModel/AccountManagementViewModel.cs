@@ -32,9 +32,9 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.ViewModel
 			this.registrationService = registrationService;
 			this.consentHandlingService = consentHandlingService;
 			this.navigationService = navigationService;
-			LoginCommand = new RelayCommand(() => navigationService.NavigateTo("LOGIN_PAGE"));
-			SignUpCommand = new RelayCommand(() => navigationService.NavigateTo("SIGN_UP_PAGE"));
-			AccountSettingsCommand = new RelayCommand(() => navigationService.NavigateTo("ACCOUNT_SETTINGS_PAGE"));
+			LoginCommand = new RelayCommand(() => navigationService.NavigateTo("LOGIN_PAGE"), keepTargetAlive: true);
+			SignUpCommand = new RelayCommand(() => navigationService.NavigateTo("SIGN_UP_PAGE"), keepTargetAlive: true);
+			AccountSettingsCommand = new RelayCommand(() => navigationService.NavigateTo("ACCOUNT_SETTINGS_PAGE"), keepTargetAlive: true);
 			LogoutCommand = new RelayCommand(OnLogout);
 		}
 

@@ -27,9 +27,9 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.ViewModel
 			: base(deviceService, devicePollingService, dialogService, translationService)
 		{
 			this.consentHandlingService = consentHandlingService;
-			ChangePasswordCommand = new RelayCommand(() => navigationService.NavigateTo("CHANGE_PASSWORD_PAGE"));
-			DeleteAccountCommand = new RelayCommand(() => navigationService.NavigateTo("DELETE_ACCOUNT_PAGE"));
-			OpenAgreementCommand = new RelayCommand<AgreementDto>(agreement => navigationService.NavigateTo("GENERIC_CONSENT_PAGE", agreement));
+			ChangePasswordCommand = new RelayCommand(() => navigationService.NavigateTo("CHANGE_PASSWORD_PAGE"), keepTargetAlive: true);
+			DeleteAccountCommand = new RelayCommand(() => navigationService.NavigateTo("DELETE_ACCOUNT_PAGE"), keepTargetAlive: true);
+			OpenAgreementCommand = new RelayCommand<AgreementDto>(agreement => navigationService.NavigateTo("GENERIC_CONSENT_PAGE", agreement), keepTargetAlive: true);
 		}
 
 		/// <summary>

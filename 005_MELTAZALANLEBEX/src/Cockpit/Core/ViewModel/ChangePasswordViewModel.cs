@@ -34,7 +34,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.ViewModel
 			this.authService = authService;
 			this.navigationService = navigationService;
 			ChangePasswordCommand = new RelayCommand(OnChangePassword);
-			CancelCommand = new RelayCommand(() => navigationService.GoBack());
+			CancelCommand = new RelayCommand(() => navigationService.GoBack(), keepTargetAlive: true);
 		}
 
 		/// <summary>

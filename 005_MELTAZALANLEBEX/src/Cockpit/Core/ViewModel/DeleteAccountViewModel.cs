@@ -27,7 +27,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.ViewModel
 			this.registrationService = registrationService;
 			this.navigationService = navigationService;
 			DeleteAccountCommand = new RelayCommand(OnDeleteAccount);
-			CancelCommand = new RelayCommand(() => navigationService.GoBack());
+			CancelCommand = new RelayCommand(() => navigationService.GoBack(), keepTargetAlive: true);
 		}
 
 		public string Password

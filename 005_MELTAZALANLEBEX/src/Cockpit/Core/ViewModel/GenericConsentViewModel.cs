@@ -29,7 +29,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.ViewModel
 			this.consentHandlingService = consentHandlingService;
 			this.navigationService = navigationService;
 			RevokeCommand = new RelayCommand(OnRevoke);
-			CancelCommand = new RelayCommand(() => navigationService.GoBack());
+			CancelCommand = new RelayCommand(() => navigationService.GoBack(), keepTargetAlive: true);
 		}
 
 		public AgreementDto Agreement { get; set; }

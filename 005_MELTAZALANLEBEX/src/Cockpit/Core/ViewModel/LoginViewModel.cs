@@ -30,8 +30,8 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.ViewModel
 			this.registrationService = registrationService;
 			this.navigationService = navigationService;
 			LoginCommand = new RelayCommand(OnLogin);
-			SignUpCommand = new RelayCommand(() => navigationService.NavigateTo("SIGN_UP_PAGE"));
-			ForgotPasswordCommand = new RelayCommand(() => navigationService.NavigateTo("FORGOT_PASSWORD_PAGE"));
+			SignUpCommand = new RelayCommand(() => navigationService.NavigateTo("SIGN_UP_PAGE"), keepTargetAlive: true);
+			ForgotPasswordCommand = new RelayCommand(() => navigationService.NavigateTo("FORGOT_PASSWORD_PAGE"), keepTargetAlive: true);
 		}
 
 		public string Email

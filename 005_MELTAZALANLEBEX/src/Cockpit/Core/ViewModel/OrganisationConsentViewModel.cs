@@ -29,7 +29,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.ViewModel
 			this.navigationService = navigationService;
 			AcceptCommand = new RelayCommand(() => Answer(accept: true));
 			DeclineCommand = new RelayCommand(() => Answer(accept: false));
-			CancelCommand = new RelayCommand(() => navigationService.GoBack());
+			CancelCommand = new RelayCommand(() => navigationService.GoBack(), keepTargetAlive: true);
 		}
 
 		public InvitationDto Invitation { get; set; }
