@@ -36,7 +36,12 @@ namespace Prosthesis
 
         public int Battery { get; set; } = int.Parse(Get("PROSTHESIS_BATTERY", "80"), CultureInfo.InvariantCulture);
 
-        public DateTime NextService { get; set; } = DateTime.ParseExact(Get("PROSTHESIS_NEXT_SERVICE", "2026-09-15"), "yyyy-MM-dd", CultureInfo.InvariantCulture);
+        /// <summary>
+        /// A year from today unless set, so a new device is not yet due for service.
+        /// </summary>
+        public DateTime NextService { get; set; } = Environment.GetEnvironmentVariable("PROSTHESIS_NEXT_SERVICE") is string date
+            ? DateTime.ParseExact(date, "yyyy-MM-dd", CultureInfo.InvariantCulture)
+            : DateTime.Today.AddYears(1);
 
         private static string Get(string name, string defaultValue)
         {

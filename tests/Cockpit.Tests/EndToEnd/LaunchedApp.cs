@@ -40,8 +40,6 @@ namespace Cockpit.Tests.EndToEnd
         {
             this.main = main;
             _ = ApiFixture.Backend;
-            // No service is due, so the info bar stays free for what a test makes happen.
-            Prosthesis.ServiceDates[1] = DateTime.Today.AddYears(1);
             BluetoothAdapter.DefaultAdapter.AddRemoteDevice(Prosthesis.Settings.BluetoothName, Prosthesis.Settings.Address, Prosthesis.Serve);
             Environment.SetEnvironmentVariable("COCKPIT_APP_DATA", Folder);
         }
