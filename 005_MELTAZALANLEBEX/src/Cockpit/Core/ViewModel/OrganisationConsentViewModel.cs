@@ -19,6 +19,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.ViewModel
 		private readonly IConsentHandlingService consentHandlingService;
 		private readonly IOBNavigationService navigationService;
 		private ConsentLayoutViewModel consentLayoutViewModel = new ConsentLayoutViewModel();
+		private InvitationDto invitation;
 
 		public OrganisationConsentViewModel(ICockpitDeviceService deviceService, ICockpitDevicePollingService devicePollingService,
 			IOBDialogService dialogService, ITranslationService translationService, IConsentHandlingService consentHandlingService,
@@ -32,7 +33,14 @@ namespace MELTAZA.LANLEBEX.Cockpit.Core.ViewModel
 			CancelCommand = new RelayCommand(() => navigationService.GoBack(), keepTargetAlive: true);
 		}
 
-		public InvitationDto Invitation { get; set; }
+		/// <summary>
+		/// Set by the page after it is bound, so its change is announced.
+		/// </summary>
+		public InvitationDto Invitation
+		{
+			get { return invitation; }
+			set { Set(ref invitation, value); }
+		}
 
 		/// <summary>
 		/// The organisation, its invitation's text, and the checkbox that agrees to the sharing.
