@@ -76,6 +76,7 @@ namespace Cockpit.Backend
                     record.UserId = user.Id.ToString();
                     record.UploadDate = DateTime.UtcNow;
                     store.DeviceData.Add(record);
+                    Console.WriteLine($"[backend] device data of {record.SerialNumber} from {user.Email}: mode {record.CurrentModeName}, battery {record.BatteryPercentage} %");
                     return BackendServer.Json(record, StatusCodes.Status201Created);
                 }
             });

@@ -53,7 +53,12 @@ namespace Cockpit.Launcher
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
             {
                 lock (gate)
-                    Show((Console.IsInputRedirected ? "> " + line + "\n" : "") + phone.Execute(line));
+                {
+                    // The line comes before what the command makes the stand-ins print.
+                    if (Console.IsInputRedirected)
+                        Console.WriteLine("> " + line);
+                    Show(phone.Execute(line));
+                }
             }
         }
     }

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using MELTAZA.LANLEBEX.Cockpit.Views.Controls;
 using MELTAZA.LANLEBEX.StandardControls;
 using MELTAZA.LANLEBEX.StandardControls.Navigation.MasterDetail;
 using MELTAZA.LANLEBEX.StandardControls.Navigation.MasterDetail.InfoBar;
@@ -223,6 +224,19 @@ namespace Cockpit.Launcher
                 case CheckBox checkBox:
                     Add("CheckBox", checkBox.IsChecked ? "[x]" : "[ ]", checkBox, () => checkBox.IsChecked = !checkBox.IsChecked);
                     return;
+                case SliderView setting:
+                    // Its canvas draws the adjusted value's marker on a ruler from the actual value's
+                    // low to its high offset, within the range.
+                    int actual = setting.ActualMarkerOffset;
+                    int lowest = Math.Max(setting.RangeMinValue, actual + setting.SliderLowOffset);
+                    int highest = Math.Min(setting.RangeMaxValue, actual + setting.SliderHighOffset);
+                    Add("Slider", FormattableString.Invariant($"{setting.Title} {actual + setting.AdjustedMarkerOffset} ({lowest}..{highest})"), setting, null);
+                    Walk(setting.Content, area, true);
+                    return;
+                case ToggleSliderView toggleSlider:
+                    Switch toggleSwitch = All(toggleSlider, true).OfType<Switch>().First();
+                    Add("Switch", toggleSlider.Title + (toggleSwitch.IsToggled ? " on" : " off"), toggleSwitch, () => toggleSwitch.IsToggled = !toggleSwitch.IsToggled);
+                    return;
                 case Slider slider:
                     Add("Slider", FormattableString.Invariant($"{slider.Value} ({slider.Minimum}..{slider.Maximum})"), slider, null,
                         text => slider.Value = double.Parse(text, System.Globalization.CultureInfo.InvariantCulture));
@@ -299,8 +313,12 @@ namespace Cockpit.Launcher
 
         private static string TextOf(Label label) => label.FormattedText?.ToString() ?? label.Text ?? "";
 
+        /// <summary>
+        /// The texts of the labels and the names of the pictures that the element shows.
+        /// </summary>
         private static string LabelText(Element element) =>
-            string.Join(" | ", All(element, true).OfType<Label>().Select(TextOf).Where(text => !string.IsNullOrWhiteSpace(text)));
+            string.Join(" | ", All(element, true).Select(e => e is Label label ? TextOf(label) : e is Image image ? ImageName(image.Source) : null)
+                .Where(text => !string.IsNullOrWhiteSpace(text)));
 
         /// <summary>
         /// For a view without text: its automation id, else the file of its image.
@@ -310,7 +328,26 @@ namespace Cockpit.Launcher
             if (!string.IsNullOrEmpty(element.AutomationId))
                 return element.AutomationId;
             ImageSource source = element is ImageButton button ? button.Source : All(element, true).OfType<Image>().FirstOrDefault()?.Source;
-            return (source as FileImageSource)?.File ?? "(image)";
+            return ImageName(source) ?? "(image)";
+        }
+
+        /// <summary>
+        /// The file a picture is loaded from, as the renderer's loader is handed it: a file's
+        /// name, or the file name at the end of an embedded resource's name (the string that the
+        /// stream's loader holds); null for other pictures.
+        /// </summary>
+        private static string ImageName(ImageSource source)
+        {
+            if (source is FileImageSource file)
+                return file.File;
+            for (object target = (source as StreamImageSource)?.Stream?.Target; target != null;)
+            {
+                FieldInfo[] fields = target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (fields.Select(field => field.GetValue(target)).OfType<string>().FirstOrDefault() is string resource)
+                    return Regex.Match(resource, @"[^.]+\.[^.]+$").Value;
+                target = fields.Select(field => field.GetValue(target)).OfType<Delegate>().FirstOrDefault()?.Target;
+            }
+            return null;
         }
 
         private static string Shown(string text, string placeholder, bool password) =>

@@ -98,6 +98,20 @@ namespace Prosthesis
 
         public List<Status> States = new List<Status>();
 
+        /// <summary>
+        /// Gives the mode two training sliders (type 1), which are switched on by adjusting them by
+        /// their high offset.
+        /// </summary>
+        public void AddTrainingSliders(int modeIndex)
+        {
+            int name = Texts.Length;
+            Texts = Texts.Concat(new[] { "Stance flexion training", "Swing extension training" }).ToArray();
+            Sliders.Add(new Slider { Index = 4, Code = "TF", Name = name, Unit = 7, Type = 1, Low = 0, Hig = 20, Min = 0, Max = 100, Stp = 5, Act = 30 });
+            Sliders.Add(new Slider { Index = 5, Code = "TE", Name = name + 1, Unit = 7, Type = 1, Low = 0, Hig = 20, Min = 0, Max = 100, Stp = 5, Act = 30 });
+            Mode mode = Modes.First(m => m.Index == modeIndex);
+            mode.Sliders = mode.Sliders.Concat(new[] { 4, 5 }).ToArray();
+        }
+
         public string Name = "Simulated prosthesis";
 
         /// <summary>

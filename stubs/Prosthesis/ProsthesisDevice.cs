@@ -2,7 +2,8 @@
 // sends (Receive), parses them with the same basic protocol framing and CRC as the app, answers
 // the PIN and token authentication and every UNE command from its own state, and hands the reply
 // frames to Output. A write changes the state and a later read reports it; a command it does not
-// know, or cannot carry out, gets the error reply: its first letter and 'x'.
+// know, or cannot carry out, gets the error reply: its first letter and 'x'. It prints a line for
+// each command that changes its state. While activity monitoring runs, its wearer walks.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +27,8 @@ namespace Prosthesis
         private readonly BasicProtocol protocol = new BasicProtocol();
         private readonly Port port;
         private readonly List<byte[]> tokens = new List<byte[]>();
+        private DateTime? walkingSince;
+        private long strides;
 
         static ProsthesisDevice()
         {
@@ -36,6 +39,10 @@ namespace Prosthesis
         {
             Settings = settings ?? new ProsthesisSettings();
             Battery = Settings.Battery;
+            if (Settings.TrainingMode is int trainingMode)
+            {
+                Configuration.AddTrainingSliders(trainingMode - 1);
+            }
             var next = Settings.NextService;
             ServiceDates = new[] { next.AddYears(-1), next, next.AddYears(-2), next.AddYears(-2), next.AddYears(-2) };
             AddStates();
@@ -135,6 +142,11 @@ namespace Prosthesis
                 }
             };
             Output += reply;
+            if (Sleeping)
+            {
+                Sleeping = false;
+                Tell("woke from deep sleep");
+            }
             try
             {
                 var buffer = new byte[1024];
@@ -221,15 +233,15 @@ namespace Prosthesis
             Configuration.States.AddRange(new[]
             {
                 new Status { Index = ProsthesisConfiguration.StepsIndex, Name = 11, DisplayMode = 1, ResetCommand = "bk",
-                    Value = () => BitConverter.GetBytes(Steps), Reset = () => Steps = 0 },
+                    Value = () => BitConverter.GetBytes(Steps), Reset = () => { Steps = 0; Tell("steps reset"); } },
                 new Status { Index = ProsthesisConfiguration.ErrorIndex, Name = 12, DisplayMode = 7, ResetCommand = "bi",
                     Value = () => new[] { ErrorCode } },
                 new Status { Index = ProsthesisConfiguration.MuteIndex, Name = 8, DisplayMode = 2, ResetCommand = "bj",
-                    Value = () => OnOff(Muted), Reset = () => Muted = !Muted },
+                    Value = () => OnOff(Muted), Reset = () => { Muted = !Muted; Tell(Muted ? "muted" : "mute off"); } },
                 new Status { Index = ProsthesisConfiguration.BluetoothIndex, Name = 9, DisplayMode = 2, ResetCommand = "bj",
-                    Value = () => OnOff(BluetoothEnabled), Reset = () => BluetoothEnabled = !BluetoothEnabled },
+                    Value = () => OnOff(BluetoothEnabled), Reset = () => { BluetoothEnabled = !BluetoothEnabled; Tell(BluetoothEnabled ? "Bluetooth on" : "Bluetooth off"); } },
                 new Status { Index = ProsthesisConfiguration.HeelHeightIndex, Name = 10, DisplayMode = 2, ResetCommand = "bu",
-                    Value = () => OnOff(HeelHeight), Reset = () => HeelHeight = !HeelHeight }
+                    Value = () => OnOff(HeelHeight), Reset = () => { HeelHeight = !HeelHeight; Tell(HeelHeight ? "heel height on" : "heel height off"); } }
             });
         }
 
@@ -244,13 +256,17 @@ namespace Prosthesis
             c["ba"] = p => p[0] == 0 ? Chunk(Configuration.RemoteXml0(), p, 1) : p[0] == 1 ? Chunk(Configuration.RemoteXml1(), p, 1) : null;
             c["sd"] = p => Chunk(Configuration.SlidersXml(), p, 0);
             c["bm"] = p => new[] { (byte)ActiveMode };
-            c["bw"] = p => Set(Configuration.Modes.Any(m => m.Index == p[0]), () => ActiveMode = p[0]);
+            c["bw"] = p => Set(Configuration.Modes.Any(m => m.Index == p[0]), () =>
+            {
+                ActiveMode = p[0];
+                Tell($"mode {p[0] + 1}. {Configuration.Texts[Configuration.Modes.First(m => m.Index == p[0]).Name]} switched on");
+            });
             c["sa"] = p => Text(ProsthesisConfiguration.Hex(FindSlider(p).Act));
             c["sg"] = p => Text(ProsthesisConfiguration.Hex(FindSlider(p).Adj));
-            c["ss"] = p => Set(FindSlider(p).AcceptsAdjustment(SliderValue(p)), () => FindSlider(p).Adj = SliderValue(p));
-            c["sp"] = p => Set(FindSlider(p).AcceptsActual(SliderValue(p)), () => FindSlider(p).Act = SliderValue(p));
-            c["so"] = p => Set(FindSlider(p).AcceptsActual(FindSlider(p).Act + FindSlider(p).Adj), () => { FindSlider(p).Act += FindSlider(p).Adj; FindSlider(p).Adj = 0; });
-            c["sr"] = p => Set(true, () => FindSlider(p).Adj = 0);
+            c["ss"] = p => Set(FindSlider(p).AcceptsAdjustment(SliderValue(p)), () => TellSlider(p, "adjusted by " + SliderValue(p), s => s.Adj = SliderValue(p)));
+            c["sp"] = p => Set(FindSlider(p).AcceptsActual(SliderValue(p)), () => TellSlider(p, "set", s => s.Act = SliderValue(p)));
+            c["so"] = p => Set(FindSlider(p).AcceptsActual(FindSlider(p).Act + FindSlider(p).Adj), () => TellSlider(p, "keeps its adjustment", s => { s.Act += s.Adj; s.Adj = 0; }));
+            c["sr"] = p => Set(true, () => TellSlider(p, "reset", s => s.Adj = 0));
             c["bi"] = p => new[] { p[0] }.Concat(FindStatus(p, null).Value()).ToArray();
             foreach (var code in Configuration.States.Select(s => s.ResetCommand).Distinct().Where(r => r != "bi"))
             {
@@ -260,10 +276,10 @@ namespace Prosthesis
             // symbol 5 means charging.
             c["bd"] = p => p[0] == 6 ? new[] { BatterySymbol(), (byte)Battery } : p[0] == 8 ? new byte[] { 0, Charging ? (byte)5 : BatterySymbol() } : null;
             c["bg"] = p => new[] { SleepCode };
-            c["bh"] = p => Set(p[0] == SleepCode, () => Sleeping = true);
-            c["bo"] = p => Set(true, () => BluetoothOffAfterLostConnection = true);
+            c["bh"] = p => Set(p[0] == SleepCode, () => { Sleeping = true; Tell("deep sleep"); });
+            c["bo"] = p => Set(true, () => { BluetoothOffAfterLostConnection = true; Tell("Bluetooth goes off when the link is lost"); });
             c["bs"] = p => new byte[] { ErrorCode, OperatingState, 0, 0 };
-            c["uq"] = p => Set(p.Length == 4, () => Beeps++);
+            c["uq"] = p => Set(p.Length == 4, () => { Beeps++; Tell("beeps"); });
             c["ua"] = p => Date(ServiceDates[p[0]]);
             c["vv"] = p => Encoding.UTF8.GetBytes(Settings.Firmware.Length > 19 ? Settings.Firmware.Substring(0, 19) : Settings.Firmware);
             c["up"] = p => new[] { (byte)Settings.Ruleset.Split('.').Select(int.Parse).Aggregate((major, minor) => major << 4 | minor) };
@@ -271,7 +287,7 @@ namespace Prosthesis
             c["di"] = p => Set(true, () => DumpIds = p.TakeWhile(b => b != 0xFF).ToArray());
             c["ds"] = p => DumpIds.Select(DumpValue).ToArray();
             // Activity monitoring: 01 with 0 reads its start, with 1 starts it; 02 FF reads a counter.
-            c["uA"] = p => p[0] == 1 ? MonitoringStart(p[1] == 1) : p[0] == 2 ? BitConverter.GetBytes(ActivityCounters[p[2]]).Concat(new byte[1]).ToArray() : null;
+            c["uA"] = p => p[0] == 1 ? MonitoringStart(p[1] == 1) : p[0] == 2 ? BitConverter.GetBytes(Walk()[p[2]]).Concat(new byte[1]).ToArray() : null;
 
             byte[] Set(bool allowed, Action change)
             {
@@ -294,9 +310,43 @@ namespace Prosthesis
             {
                 var now = DateTime.Now;
                 ActivityMonitoringStart = new DateTime(now.Year, now.Month, now.Day, now.Hour, 0, 0);
+                walkingSince = now;
+                strides = 0;
+                Tell($"activity monitoring started at {now:yyyy-MM-dd HH:mm}");
             }
             var at = ActivityMonitoringStart;
             return at == null ? null : new[] { (byte)at.Value.Hour, (byte)at.Value.Day, (byte)at.Value.Month, (byte)(at.Value.Year - 2000) };
+        }
+
+        /// <summary>
+        /// The counters, after the strides the wearer took since the last reading: at the pace of
+        /// the settings since monitoring started, each at the first walking speed.
+        /// </summary>
+        private uint[] Walk()
+        {
+            var due = walkingSince == null ? 0 : (long)((DateTime.Now - walkingSince.Value).TotalMinutes * Settings.StridesPerMinute);
+            if (due > strides)
+            {
+                ActivityCounters[1] += (uint)(due - strides);
+                ActivityCounters[3] += (uint)(due - strides);
+                strides = due;
+            }
+            return ActivityCounters;
+        }
+
+        /// <summary>
+        /// Prints a change of the state.
+        /// </summary>
+        private static void Tell(string change)
+        {
+            Console.WriteLine("[prosthesis] " + change);
+        }
+
+        private void TellSlider(byte[] parameter, string change, Action<Slider> make)
+        {
+            var slider = FindSlider(parameter);
+            make(slider);
+            Tell($"{Configuration.Texts[slider.Name]} {change}: {slider.Act + slider.Adj}");
         }
 
         private byte[] Login(byte[] password)

@@ -1,5 +1,6 @@
 // Stands in for the identity and factory data of a real prosthesis: its Bluetooth name and
-// address, serial number, PIN, firmware and ruleset versions, battery and next service date.
+// address, serial number, PIN, firmware and ruleset versions, battery and next service date, the
+// mode with training sliders and the wearer's walking pace.
 // Each value comes from an environment variable when set, else from the default here.
 using System;
 using System.Globalization;
@@ -42,6 +43,20 @@ namespace Prosthesis
         public DateTime NextService { get; set; } = Environment.GetEnvironmentVariable("PROSTHESIS_NEXT_SERVICE") is string date
             ? DateTime.ParseExact(date, "yyyy-MM-dd", CultureInfo.InvariantCulture)
             : DateTime.Today.AddYears(1);
+
+        /// <summary>
+        /// The number of the mode (1 to 3) that gets two training sliders, which the app's
+        /// Training page switches; unset, no mode has any.
+        /// </summary>
+        public int? TrainingMode { get; set; } = Environment.GetEnvironmentVariable("PROSTHESIS_TRAINING_MODE") is string mode
+            ? int.Parse(mode, CultureInfo.InvariantCulture)
+            : (int?)null;
+
+        /// <summary>
+        /// How fast the wearer walks while activity monitoring runs: strides a minute, each counted
+        /// at the first walking speed.
+        /// </summary>
+        public double StridesPerMinute { get; set; } = double.Parse(Get("PROSTHESIS_STRIDES_PER_MINUTE", "60"), CultureInfo.InvariantCulture);
 
         private static string Get(string name, string defaultValue)
         {

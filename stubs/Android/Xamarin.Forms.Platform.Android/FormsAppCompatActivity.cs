@@ -2,7 +2,7 @@
 // it the activity's life-cycle (start, sleep, resume). The renderer's place is taken by whoever
 // reads Application.MainPage (the launcher prints it); as Android's renderer does, the activity
 // tells the page that comes on top that it appears, and the one it covers that it disappears,
-// and it takes the pages' alert requests.
+// lays it out on the phone's screen, and it takes the pages' alert requests.
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;
@@ -72,6 +72,23 @@ namespace Xamarin.Forms.Platform.Android
             (_shown as IPageController)?.SendDisappearing();
             _shown = page;
             (page as IPageController)?.SendAppearing();
+            if (page == null)
+                return;
+            // The renderer makes a native view for each element, now and as they are added, and
+            // lays the page out on the screen of a phone held upright; Forms lays it out again
+            // whenever its content changes.
+            if (_watched.Add(page))
+                page.DescendantAdded += (sender, e) => EnablePlatform(e.Element);
+            EnablePlatform(page);
+            page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+        }
+
+        private static void EnablePlatform(Element element)
+        {
+            if (element is VisualElement visual)
+                visual.IsPlatformEnabled = true;
+            foreach (Element child in ((IElementController)element).LogicalChildren)
+                EnablePlatform(child);
         }
 
         protected override void OnPause()

@@ -27,13 +27,14 @@ namespace Cockpit.Tests.Core
     /// <summary>
     /// The phone the app's services run on: the main thread, the radio with the simulated
     /// prosthesis in range, the app's database folder and the platform's key store, all kept
-    /// when the services are started again.
+    /// when the services are started again. The prosthesis's wearer stands still, so the tests
+    /// count its strides.
     /// </summary>
     internal sealed class CorePhone : IDisposable
     {
         public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
 
-        public readonly ProsthesisDevice Prosthesis = new ProsthesisDevice();
+        public readonly ProsthesisDevice Prosthesis = new ProsthesisDevice(new ProsthesisSettings { StridesPerMinute = 0 });
         public readonly KeyStore Keys = new KeyStore();
         public readonly MigrationDouble Migration = new MigrationDouble();
         public readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;

@@ -300,11 +300,14 @@ namespace Cockpit.Tests.EndToEnd
             Wait("Steps");
             Assert.Equal(launched.Prosthesis.ActivityMonitoringStart, await launched.Run(() => LaunchedApp.Get<IActivityDataService>().GetMonitoringStartAsync()));
 
-            // 300 strides at the first walking speed, read when the page appears again.
-            launched.Prosthesis.ActivityCounters[1] += 300;
-            launched.Prosthesis.ActivityCounters[3] += 300;
-            Menu("Activity data");
-            Wait("Label: 600");
+            // The wearer walks; the page reads the strides when it appears again, the history
+            // shows today's line with their steps.
+            launched.Prosthesis.Settings.StridesPerMinute = 600;
+            await Task.Delay(1000);
+            var steps = Regex.Match(Menu("Activity data"), @"Label: Steps\n\[\d+\] Label: (\d+)\n").Groups[1].Value;
+            Assert.True(int.Parse(steps) >= 20, steps);
+            Menu("Activity history");
+            Wait($"Item: {await launched.Run(() => DateTime.Today.ToString("d"))} | {steps}");
         }
 
         [Fact]
@@ -315,6 +318,8 @@ namespace Cockpit.Tests.EndToEnd
             Do("tap Remind me later");
             await launched.BindThroughWizardAsync();
             var activity = LaunchedApp.Get<IActivityDataService>();
+            // The wearer stands still while the test counts the strides.
+            launched.Prosthesis.Settings.StridesPerMinute = 0;
             Assert.True(await launched.Run(activity.StartActivityMonitoringAsync));
             launched.Prosthesis.ActivityCounters[1] += 300;
             launched.Prosthesis.ActivityCounters[3] += 300;

@@ -60,8 +60,13 @@ namespace Cockpit.Tests.EndToEnd
             await app.StartAsync(firstStartAnswered: false);
             // The launcher shows the screen first.
             Execute("");
+            string modes = null;
             foreach (var line in File.ReadLines(Path.Combine(AppContext.BaseDirectory, "EndToEnd", "first-device.txt")))
-                Execute(line);
+            {
+                string screen = Execute(line);
+                if (line == "tap 3. Skiing")
+                    modes = screen;
+            }
 
             var settings = LaunchedApp.Get<ISettingsService>();
             Assert.Equal(("en", "DE", true), (settings.SelectedLanguage, settings.SelectedCountryCode, settings.AppUsageConsentAccepted));
@@ -69,6 +74,10 @@ namespace Cockpit.Tests.EndToEnd
             Assert.Equal((app.Prosthesis.Settings.Address, true), (device.Address, device.IsSelected));
             Assert.Equal(1, LaunchedApp.Get<DbwViewModel>().LoadingProgress);
             Assert.Equal(2, app.Prosthesis.ActiveMode);
+            // Laid out upright, My modes shows each mode once, the check mark on the one switched to.
+            Assert.Single(Regex.Matches(modes, "Skiing \\|"));
+            Assert.Contains("Tap: 1. Standard | ic_mode_0.png\n", modes);
+            Assert.Contains("Tap: 3. Skiing | ic_mode_2.png | ic_cell_detail_checkmark_normal.png\n", modes);
             // The status page shows the states of the mode switched to.
             Assert.StartsWith("Title: Status", app.Phone.LastScreen);
             Assert.DoesNotContain("Steps", app.Phone.LastScreen);
@@ -140,32 +149,34 @@ namespace Cockpit.Tests.EndToEnd
         {
             await StartBoundAsync();
             var deviceSlider = app.Prosthesis.Configuration.Sliders[0];
-            Assert.Contains("Button: Default (disabled)", app.OpenMenuLine("Settings"));
+            Assert.Contains("Slider: Flexion resistance 50 (40..60)\n[6] Button: Default (disabled)", app.OpenMenuLine("Settings"));
             // The buttons' commands outlive a garbage collection.
             GC.Collect();
             GC.WaitForPendingFinalizers();
 
             Execute("tap FR_sliderBtnAsc");
             await LaunchedApp.Until(() => deviceSlider.Adj == 2);
-            await ShownAsync("Button: Default\n");
+            await ShownAsync("Slider: Flexion resistance 52 (40..60)\n[6] Button: Default\n");
             Execute("tap Default");
             await LaunchedApp.Until(() => deviceSlider.Adj == 0);
+            await ShownAsync("Slider: Flexion resistance 50 (40..60)\n");
         }
 
         [Fact]
         public async Task TherapySlidersAreSwitchedOnThenAllOff()
         {
-            var deviceSliders = app.Prosthesis.Configuration.Sliders;
-            deviceSliders[0].Type = deviceSliders[1].Type = 1;
+            // As PROSTHESIS_TRAINING_MODE=1 does.
+            app.Prosthesis.Configuration.AddTrainingSliders(0);
+            var training = app.Prosthesis.Configuration.Sliders[3];
             await StartBoundAsync();
-            Assert.Contains("Switch: off", app.OpenMenuLine("Training"));
+            Assert.Contains("Switch: Stance flexion training off\n[6] Switch: Swing extension training off", app.OpenMenuLine("Training"));
 
-            Execute("tap off");
-            await LaunchedApp.Until(() => deviceSliders[0].Adj != 0);
-            var therapy = await app.ViewModelAsync<TherapyViewModel>();
-            await LaunchedApp.Until(() => therapy.CanDisableAllSliders);
+            Execute("tap Stance flexion training");
+            await LaunchedApp.Until(() => training.Adj == 20);
+            await ShownAsync("Switch: Stance flexion training on");
             Execute("tap Deactivate all");
-            await LaunchedApp.Until(() => deviceSliders[0].Adj == 0 && !therapy.CanDisableAllSliders);
+            await LaunchedApp.Until(() => training.Adj == 0);
+            await ShownAsync("Switch: Stance flexion training off");
         }
 
         [Fact]
@@ -189,7 +200,7 @@ namespace Cockpit.Tests.EndToEnd
             // The info bar tells of it (its detail may be collapsed), on the next page too.
             app.Prosthesis.Battery = 15;
             await InfoBarAsync("Warning", "Battery at 15 %. Charge Simulated prosthesis soon.");
-            Assert.Contains("[1] Info: Warning\n", app.OpenMenuLine("Settings"));
+            Assert.Contains("[1] Info: ic_warning_symbol.png | Warning |", app.OpenMenuLine("Settings"));
             var settings = await app.ViewModelAsync<SettingsViewModel>();
             Assert.Equal((15, BluetoothState.Authorized), (settings.BatteryPercentage, settings.ConnectionState));
             await InfoBarAsync("Warning", "Battery at 15 %. Charge Simulated prosthesis soon.");
@@ -217,7 +228,7 @@ namespace Cockpit.Tests.EndToEnd
             Assert.Contains("Rename component", dialog);
             Execute("type 3 Left leg");
             Execute("tap OK");
-            Assert.Contains("Item: Left leg | SN2024071234", Execute("wait Left leg"));
+            Assert.Contains("Item: WasteBag-52.png | Left leg | SN2024071234", Execute("wait Left leg"));
 
             Execute("tap Done");
             Execute("tap 2024070001_Select");
