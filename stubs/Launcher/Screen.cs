@@ -342,10 +342,11 @@ namespace Cockpit.Launcher
                 return file.File;
             for (object target = (source as StreamImageSource)?.Stream?.Target; target != null;)
             {
-                FieldInfo[] fields = target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (fields.Select(field => field.GetValue(target)).OfType<string>().FirstOrDefault() is string resource)
+                object[] values = target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .Select(field => field.GetValue(target)).ToArray();
+                if (values.OfType<string>().FirstOrDefault() is string resource)
                     return Regex.Match(resource, @"[^.]+\.[^.]+$").Value;
-                target = fields.Select(field => field.GetValue(target)).OfType<Delegate>().FirstOrDefault()?.Target;
+                target = values.OfType<Delegate>().FirstOrDefault()?.Target;
             }
             return null;
         }

@@ -76,9 +76,14 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             // The renderer makes a native view for each element, now and as they are added, and
             // lays the page out on the screen of a phone held upright; Forms lays it out again
-            // whenever its content changes.
+            // whenever its content changes. Forms raises DescendantAdded for each element of an
+            // added subtree.
             if (_watched.Add(page))
-                page.DescendantAdded += (sender, e) => EnablePlatform(e.Element);
+                page.DescendantAdded += (sender, e) =>
+                {
+                    if (e.Element is VisualElement visual)
+                        visual.IsPlatformEnabled = true;
+                };
             EnablePlatform(page);
             page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
         }

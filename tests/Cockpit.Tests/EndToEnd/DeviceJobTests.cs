@@ -173,10 +173,10 @@ namespace Cockpit.Tests.EndToEnd
 
             Execute("tap Stance flexion training");
             await LaunchedApp.Until(() => training.Adj == 20);
-            await ShownAsync("Switch: Stance flexion training on");
+            Assert.EndsWith("[7] Button: Deactivate all", await ShownAsync("Switch: Stance flexion training on\n[6] Switch: Swing extension training off\n"));
             Execute("tap Deactivate all");
             await LaunchedApp.Until(() => training.Adj == 0);
-            await ShownAsync("Switch: Stance flexion training off");
+            await ShownAsync("Switch: Stance flexion training off\n[6] Switch: Swing extension training off\n[7] Button: Deactivate all (disabled)");
         }
 
         [Fact]
