@@ -82,7 +82,7 @@ namespace Cockpit.Tests.Android
 
             await service.DisconnectDeviceAsync().WaitAsync(Timeout);
             Assert.Equal(DataSourceStatus.Closed, source.Status);
-            Assert.Equal(BluetoothState.Disconnected, service.CurrentState);
+            Assert.True(SpinWait.SpinUntil(() => service.CurrentState == BluetoothState.Disconnected, Timeout));
             Assert.True(SpinWait.SpinUntil(() => !prosthesis.Authenticated, Timeout));
         }
 

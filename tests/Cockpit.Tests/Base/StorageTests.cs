@@ -36,9 +36,10 @@ namespace Cockpit.Tests.Base
 
         private OBDatabaseService NewDatabase() => new OBDatabaseService(new TempFolderConnection(folder));
 
+        // The connections stay in SQLite's pool: closing them all would cut short the queries
+        // that apps an earlier test left still make.
         public void Dispose()
         {
-            SQLiteAsyncConnection.ResetPool();
             Directory.Delete(folder, true);
         }
 

@@ -19,7 +19,6 @@ using MELTAZA.LANLEBEX.Core.Trace;
 using MELTAZA.LANLEBEX.Storage.Core;
 using MELTAZA.LANLEBEX.Vienna.Core.Services;
 using Prosthesis;
-using SQLite;
 using Xunit;
 
 namespace Cockpit.Tests.Core
@@ -136,8 +135,21 @@ namespace Cockpit.Tests.Core
             Get<ICockpitDevicePollingService>()?.StopStatusPolling();
             Get<ICockpitBluetoothService>()?.DisconnectDeviceAsync().Wait(Timeout);
             DIProvider.Init(null);
-            SQLiteAsyncConnection.ResetPool();
-            Directory.Delete(Folder, true);
+            // The databases stay in SQLite's pool: closing them while a query of this app, or of
+            // an app an earlier test left, still runs would crash the process; a write may still
+            // put a file in the folder being deleted.
+            Until(() =>
+            {
+                try
+                {
+                    Directory.Delete(Folder, true);
+                    return true;
+                }
+                catch (IOException)
+                {
+                    return false;
+                }
+            }).Wait();
         }
 
         /// <summary>

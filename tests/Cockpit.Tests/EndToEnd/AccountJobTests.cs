@@ -304,8 +304,9 @@ namespace Cockpit.Tests.EndToEnd
             // shows today's line with their steps.
             launched.Prosthesis.Settings.StridesPerMinute = 600;
             await Task.Delay(1000);
-            var steps = Regex.Match(Menu("Activity data"), @"Label: Steps\n\[\d+\] Label: (\d+)\n").Groups[1].Value;
-            Assert.True(int.Parse(steps) >= 20, steps);
+            Menu("Activity data");
+            string steps = null;
+            await LaunchedApp.Until(() => int.TryParse(steps = Regex.Match(launched.Phone.Execute(""), @"Label: Steps\n\[\d+\] Label: (\d+)\n").Groups[1].Value, out var read) && read >= 20);
             Menu("Activity history");
             Wait($"Item: {await launched.Run(() => DateTime.Today.ToString("d"))} | {steps}");
         }

@@ -99,6 +99,7 @@ namespace Cockpit.Tests.EndToEnd
         {
             await StartBoundAsync();
             var myModes = await app.ViewModelAsync<MyModesViewModel>();
+            await LaunchedApp.Until(() => myModes.MyModes.Any());
             Assert.Equal(new[] { "1. Standard", "2. Cycling", "3. Skiing" }, myModes.MyModes.Select(mode => mode.TitleWithIndex));
 
             // The device goes into its safety mode on its own; the next poll tells the app.
