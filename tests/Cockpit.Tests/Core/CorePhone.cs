@@ -135,14 +135,21 @@ namespace Cockpit.Tests.Core
             Get<ICockpitDevicePollingService>()?.StopStatusPolling();
             Get<ICockpitBluetoothService>()?.DisconnectDeviceAsync().Wait(Timeout);
             DIProvider.Init(null);
-            // The databases stay in SQLite's pool: closing them while a query of this app, or of
-            // an app an earlier test left, still runs would crash the process; a write may still
-            // put a file in the folder being deleted.
+            DeleteFolder(Folder);
+        }
+
+        /// <summary>
+        /// Deletes an app's data folder. Its databases stay in SQLite's pool: closing them while a
+        /// query of the app, or of an app an earlier test left, still runs would crash the
+        /// process; a write may still put a file in the folder being deleted, so it is tried again.
+        /// </summary>
+        public static void DeleteFolder(string folder)
+        {
             Until(() =>
             {
                 try
                 {
-                    Directory.Delete(Folder, true);
+                    Directory.Delete(folder, true);
                     return true;
                 }
                 catch (IOException)

@@ -6,6 +6,7 @@ using Android.Bluetooth;
 using Android.OS;
 using Cockpit.Launcher;
 using Cockpit.Tests.Api;
+using Cockpit.Tests.Core;
 using Cockpit.Tests.UI;
 using GalaSoft.MvvmLight.Ioc;
 using MELTAZA.LANLEBEX.Cockpit.Common;
@@ -185,20 +186,7 @@ namespace Cockpit.Tests.EndToEnd
             }
             Environment.SetEnvironmentVariable("COCKPIT_APP_DATA", appData);
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", documents);
-            // The app's databases stay in SQLite's pool: closing them could cut short a write the
-            // app still makes, and that write may put a file in the folder being deleted.
-            Until(() =>
-            {
-                try
-                {
-                    Directory.Delete(Folder, true);
-                    return true;
-                }
-                catch (IOException)
-                {
-                    return false;
-                }
-            }).Wait();
+            CorePhone.DeleteFolder(Folder);
         }
     }
 }
