@@ -315,10 +315,12 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid
                         appSettingsIntent.SetData(uri);
                         mainActivity.StartActivityForResult(appSettingsIntent, REQUEST_BLUETOOTH_SCAN);
                     }
-                    // The scan task is completed as denied right away, even when the settings page
-                    // was opened; the later OnActivityResult call then has no effect because
-                    // TrySetResult only succeeds once.
-                    bluetoothScanPermissionTcs?.TrySetResult(false);
+                    else
+                    {
+                        // The scan task is completed as denied when the settings page is not
+                        // opened; otherwise OnActivityResult completes it.
+                        bluetoothScanPermissionTcs?.TrySetResult(false);
+                    }
                 }
                 else
                 {
