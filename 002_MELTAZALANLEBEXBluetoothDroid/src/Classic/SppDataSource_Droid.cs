@@ -55,6 +55,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
         private bool pinCodeEntryDialogCanceled = false;
         private BluetoothSocket socket;
         private bool dualCapable;
+        private bool holdsSemaphore;
 
         /// <summary>
         ///     Creates a new connection with the given device.
@@ -260,9 +261,10 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
             }
 
             connectionCancellationToken.Cancel();
-            // if the semaphore is still locked we need to release it now.
-            if (connectionSemaphore.CurrentCount < 1)
+            // if this instance still holds the semaphore we need to release it now.
+            if (holdsSemaphore)
             {
+                holdsSemaphore = false;
                 connectionSemaphore.Release();
             }
         }
@@ -272,6 +274,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
             // Waits for any other connection attempt to finish before touching the adapter and
             // socket.
             await connectionSemaphore.WaitAsync();
+            holdsSemaphore = true;
 
             if (device == null)
             {
@@ -304,6 +307,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
             SetState(DataSourceStatus.Open);
             // Released only once the streams are ready, so the next attempt cannot start against a
             // half open link.
+            holdsSemaphore = false;
             connectionSemaphore.Release();
 
             while (!connectionCancellationToken.IsCancellationRequested)
@@ -329,7 +333,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
                     // keep past the call.
                     BytesReceived?.Invoke(this, buffer, (uint)size);
                 }
-                catch (Java.IO.IOException)
+                catch (Exception e) when (e is Java.IO.IOException || e is System.IO.IOException)
                 {
                     trace?.LogInfo("Socket disconnected", tag);
                     ConnectionLost();
