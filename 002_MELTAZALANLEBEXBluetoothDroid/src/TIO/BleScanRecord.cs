@@ -205,7 +205,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 		private void ParseRecordData(byte[] data)
 		{
 			int index = 0;
-			while (true)
+			while (index < data.Length)
 			{
 				// Each field is a length byte followed by that many bytes: one type byte, then the
 				// value. A zero length ends the significant part. Reading past the last byte ends
@@ -218,9 +218,9 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 				// the value is length - 1 bytes. For example, bytes 03 03 0D 18 give length 3,
 				// type 0x03 and value 0D 18.
 				int endIndex = index + length;
-				// A field that would reach or pass the end of the buffer stops parsing, so
+				// A field that would pass the end of the buffer stops parsing, so
 				// CopyOfRange never reads beyond the array.
-				if (endIndex >= data.Length)
+				if (endIndex > data.Length)
 					break;
 
 				int type = data[index++] & 0xff;
