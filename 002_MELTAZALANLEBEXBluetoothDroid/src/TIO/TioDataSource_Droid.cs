@@ -227,6 +227,10 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 
 				lock (dataWriteSemaphore)
 				{
+					if (!isConnected)
+					{
+						return;
+					}
 					if (LogCommunication)
 					{
 						Trace.OBTrace.LogLine("Send: " + string.Join(" ", data.Select(x => x.ToString("X2"))), "TIO_SEND");
@@ -589,6 +593,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 			if (uartTxCharacteristic == null || uartTxCreditsCharacteristic == null || uartRxCharacteristic == null || uartRxCreditsCharacteristic == null)
 			{
 				HandleTioConnectionError(true, "TIO characteristics missing.");
+				return;
 			}
 
 			// A device without the size characteristic is treated as dual capable from here on.
@@ -821,6 +826,13 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 			catch (Exception ex) {
 				Trace.OBTrace.LogWarning("TIO disconnecting error " + ex, "BTLE_TIO");
 			}
+			// Frees the write slot whether or not a write was outstanding, then wakes senders.
+			gattWriteSemaphore.WaitOne(0);
+			gattWriteSemaphore.Release();
+			lock (dataWriteSemaphore)
+			{
+				Monitor.PulseAll(dataWriteSemaphore);
+			}
 			OnStatusChanged(DataSourceStatus.Closed);
 		}
 
@@ -1032,7 +1044,10 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 			gattWriteSemaphore.WaitOne();
 			LogTraceInformation("Factually writing characteristic: " + characteristic.Uuid, "BTLE_TIO");
 			
-			gattServer.WriteCharacteristic(characteristic);
+			if (gattServer?.WriteCharacteristic(characteristic) != true)
+			{
+				gattWriteSemaphore.Release();
+			}
 		}
 
 		#endregion methods
