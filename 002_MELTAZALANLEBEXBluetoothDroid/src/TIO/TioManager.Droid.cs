@@ -163,6 +163,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
             catch (Exception e)
             {
                 OBTrace.LogLine("Unhandled exception: " + e.ToString());
+                tcs.TrySetResult(null);
             }
 
 
@@ -250,7 +251,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
         {
             if (IsScanning)
             {
-                bluetoothAdapter.BluetoothLeScanner?.StopScan(this);
+                bluetoothAdapter?.BluetoothLeScanner?.StopScan(this);
                 IsScanning = false;
                 OnDeviceDiscoveryFinished();
             }
