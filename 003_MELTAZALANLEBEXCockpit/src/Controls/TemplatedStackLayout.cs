@@ -23,7 +23,8 @@ namespace MELTAZA.LANLEBEX.Cockpit.Controls
                 "ItemTemplate",
                 typeof(DataTemplate),
                 typeof(MELTAZA.LANLEBEX.Cockpit.Views.Controls.TemplatedScrollView),
-                default(DataTemplate));
+                default(DataTemplate),
+                propertyChanged: (bindable, oldValue, newValue) => ((TemplatedStackLayout)bindable).Render());
 
         public IEnumerable ItemsSource
         {
@@ -89,7 +90,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Controls
 
         void Render()
         {
-            // Render is reached only from ItemsSource changes and collection events. With the
+            // Render is reached from ItemsSource and ItemTemplate changes and collection events. With the
             // template or source missing, the previous Content stays.
             if (ItemTemplate == null || ItemsSource == null)
             {
