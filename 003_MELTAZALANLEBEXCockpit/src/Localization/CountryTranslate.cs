@@ -307,10 +307,10 @@ namespace MELTAZA.LANLEBEX.Cockpit.Localization
         /// <returns>国名</returns>
         public static string Translate(string textItemId)
         {
-            // A new AppTranslate is created on every call. It only carries the resource location,
+            // A new CountryTranslate is created on every call. It only carries the resource location,
             // so no state is kept between calls.
-            AppTranslate appTranslate = new AppTranslate();
-            return Translate(textItemId, appTranslate);
+            CountryTranslate countryTranslate = new CountryTranslate();
+            return Translate(textItemId, countryTranslate);
         }
 
         #endregion
