@@ -110,9 +110,11 @@ namespace MELTAZA.LANLEBEX.Cockpit.Services
                 }
                 catch (Exception e)
                 {
-                    // Any exception ends up here, not only cancellation; the cache is left as it
-                    // was.
+                    // Any exception ends up here, not only cancellation; an existing cache is left
+                    // as it was, otherwise the default list is written.
                     trace.LogError($"Task to fetch latest device compatibility list from ObteZa was canceled: {e}", LOG_TAG);
+                    if (!File.Exists(appStorageListPath))
+                        await ReplaceLocalListAsync(DEFAULT_LIST);
                 }
             }
             else if (!File.Exists(appStorageListPath))

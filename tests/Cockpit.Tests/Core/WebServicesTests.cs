@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using Cockpit.Tests.Api;
 using Cockpit.Tests.UI;
@@ -235,8 +236,13 @@ namespace Cockpit.Tests.Core
         {
             Environment.SetEnvironmentVariable("COCKPIT_APP_DATA", phone.Folder);
             var compatibility = phone.Get<IDeviceCompatibilityService>();
+            var listPath = Path.Combine(phone.Folder, "cockpit_device_compatibility.json");
+            // A download that fails before any list is kept leaves the built-in list.
+            await compatibility.DownloadDeviceCompatibilityListAsync(new CancellationToken(true));
+            Assert.Contains("384-6,5.6.0", File.ReadAllText(listPath));
+
             await compatibility.DownloadDeviceCompatibilityListAsync();
-            Assert.Contains("blocked", File.ReadAllText(Path.Combine(phone.Folder, "cockpit_device_compatibility.json")));
+            Assert.Contains("blocked", File.ReadAllText(listPath));
 
             Assert.True(await compatibility.IsDeviceCompatibleAsync(new OBDevice { UneDeviceType = UneDeviceType.GeniumX4, FirmwareVersion = "384-6,5.6.1" }));
             Assert.False(await compatibility.IsDeviceCompatibleAsync(new OBDevice { UneDeviceType = UneDeviceType.GeniumX4, FirmwareVersion = "384-6,5.5.0" }));
