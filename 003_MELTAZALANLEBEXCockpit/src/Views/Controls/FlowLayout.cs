@@ -80,6 +80,12 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.Controls
         protected override void OnChildRemoved(Element child, int oldLogicalIndex)
         {
             base.OnChildRemoved(child, oldLogicalIndex);
+            // Repack the remaining children so no gap is left behind.
+            for (int i = 0; i < Children.Count; i++)
+            {
+                SetRow(Children[i], i / FlowColumnCount);
+                SetColumn(Children[i], i % FlowColumnCount);
+            }
             // Rows still needed after the removal, rounded up: 4 children over 3 columns need 2
             // rows.
             int row = Children.Count / FlowColumnCount;
