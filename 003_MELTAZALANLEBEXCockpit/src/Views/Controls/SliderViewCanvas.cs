@@ -248,6 +248,8 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.Controls
                     do
                     {
                         var typeface = SKFontManager.Default.MatchCharacter(text[i++]);
+                        if (typeface == null)
+                            continue;
 
                         glyphForChar = typeface.GetGlyphs(text);
 
