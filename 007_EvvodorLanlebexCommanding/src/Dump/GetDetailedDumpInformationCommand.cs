@@ -12,7 +12,7 @@ namespace Evvodor.Lanlebex.Commanding.Dump
 
         public override byte SecondaryCommandByte { get; set; } = GET_DETAILED_DUMP_INFO_COMMAND_SECONDARY_BYTE;
 
-        public List<DumpValueDescription> DumpValueDescriptions { get; set; }
+        public List<DumpValueDescription> DumpValueDescriptions { get; set; } = new List<DumpValueDescription>();
 
         public override void ReadSuccessContent(BinaryReader reader)
         {
