@@ -102,11 +102,16 @@ namespace Evvodor.Lanlebex.Commanding.MPK.BaseDevice
         {
             // If the wait is cancelled, the permit is never taken, so nothing needs releasing.
             await _semaphore.WaitAsync(cancellationToken);
-            var result = await SendApplicationLayerCommandAsyncInternal(command, cancellationToken, millisecondsTimeout);
-            // Release is not in a finally block, so an exception from the send would leave the
-            // queue blocked.
-            _semaphore.Release();
-            return result;
+            try
+            {
+                return await SendApplicationLayerCommandAsyncInternal(command, cancellationToken, millisecondsTimeout);
+            }
+            finally
+            {
+                // Release is in a finally block, so an exception from the send does not leave the
+                // queue blocked.
+                _semaphore.Release();
+            }
         }
         
         /// <summary>
