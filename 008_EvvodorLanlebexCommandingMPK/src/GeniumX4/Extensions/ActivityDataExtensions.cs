@@ -7,7 +7,7 @@ namespace Evvodor.Lanlebex.Commanding.MPK.GeniumX4.Extensions
 {
     public static class ActivityDataExtensions
     {
-        private static readonly DateTime baseDateTime = new DateTime(2000, 1, 1, 0, 0, 0).ToUniversalTime();
+        private static readonly DateTime baseDateTime = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
         public static long? GetValueAsLong(this IActivityDataItemValue value)
         {
