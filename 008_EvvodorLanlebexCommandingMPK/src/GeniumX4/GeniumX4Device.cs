@@ -190,7 +190,8 @@ namespace Evvodor.Lanlebex.Commanding.MPK.GeniumX4
                 // The next request starts after the last slider received, not after startIndex
                 // plus the batch size. A device that returns fewer sliders than requested is
                 // therefore still walked without gaps.
-                currentIndex = sliders.Last().Index + 1;
+                if (resultSliders.Count > 0)
+                    currentIndex = sliders.Last().Index + 1;
             } while (resultSliders.Count > 0);
 
             return sliders;
