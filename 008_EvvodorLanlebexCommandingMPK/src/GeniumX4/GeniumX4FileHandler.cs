@@ -291,7 +291,7 @@ internal class GeniumX4FileHandler
             return file;
         }
 
-        file.HeaderBytes = retrieveResult.Content;
+        file.HeaderBytes = retrieveResult.Content.Take(MAX_HEADER_SIZE).ToArray();
 
         try
         {
