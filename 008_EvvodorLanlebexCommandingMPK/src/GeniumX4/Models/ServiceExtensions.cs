@@ -17,8 +17,9 @@ public static class ServiceExtensions
     public static string GetDaysLeftUntilNextService(this ServiceInspectionData data)
     {
         // The "dd" format gives only the days part of the span, so it is wrong for spans of 100
-        // days or more. Passed dates give a value without sign.
-        return (data.NextServiceDueDate - DateTime.Today.ToUniversalTime()).ToString("dd");
+        // days or more. Passed dates give a value with a leading minus sign.
+        var span = data.NextServiceDueDate - DateTime.Today.ToUniversalTime();
+        return (span < TimeSpan.Zero ? "-" : string.Empty) + span.ToString("dd");
     }
 
     /// <summary>
