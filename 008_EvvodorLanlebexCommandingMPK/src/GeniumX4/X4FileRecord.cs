@@ -53,6 +53,11 @@ internal class X4FileRecord : IComparable
                 return 1;
             }
 
+            if (this.MetaData.FileIdentifier == UInt16.MaxValue && other.MetaData.FileIdentifier == 0)
+            {
+                return -1;
+            }
+
             return this.MetaData.FileIdentifier.CompareTo(other.MetaData.FileIdentifier);
         }
         
