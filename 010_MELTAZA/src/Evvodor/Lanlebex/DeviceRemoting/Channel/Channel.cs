@@ -371,10 +371,14 @@ namespace Evvodor.Lanlebex.DeviceRemoting.Channel
                     for (i = 0; i < dataSize; i++)
                         incomingByteBufferDataList.Add(incomingBytesBuffer[i]);
 
-                    // Removes one byte per call. For example, with BufferSize 10, 8 bytes held and
-                    // 5 arriving, 13 bytes become 12.
+                    // Removes the oldest bytes so at most BufferSize remain. For example, with
+                    // BufferSize 10, 8 bytes held and 5 arriving, 13 bytes become 10.
                     if (incomingByteBufferDataList.Count > BufferSize)
-                        incomingByteBufferDataList.RemoveAt(0);
+                    {
+                        int removed = incomingByteBufferDataList.Count - BufferSize;
+                        incomingByteBufferDataList.RemoveRange(0, removed);
+                        lastPosition = Math.Max(0, lastPosition - removed);
+                    }
 
                     incomingBytesBuffer = incomingByteBufferDataList.ToArray();
                     dataSize = (uint)incomingByteBufferDataList.Count;
@@ -448,7 +452,10 @@ namespace Evvodor.Lanlebex.DeviceRemoting.Channel
 
                                 if (BufferSize > 0)
                                 {
-                                    lastPosition++;
+                                    // Drops the front byte so the restarted scan moves forward.
+                                    incomingByteBufferDataList.RemoveAt(0);
+                                    dataSize = (uint)incomingByteBufferDataList.Count;
+                                    incomingBytesBuffer = incomingByteBufferDataList.ToArray();
                                     reduceBuffer = true;
                                 }
 
@@ -513,14 +520,14 @@ namespace Evvodor.Lanlebex.DeviceRemoting.Channel
 
         private void StartQueueListener()
         {
-            // New queues are created only once all three previous listeners have ended.
-            if (protocolQueueListenerTask != null && !protocolQueueListenerTask.IsCompleted)
+            // New queues are created unless a previous listener is still running on an open queue.
+            if (protocolQueueListenerTask != null && !protocolQueueListenerTask.IsCompleted && !receivedProtocols.IsAddingCompleted)
                 return;
 
-            if (statusChangesListenerTask != null && !statusChangesListenerTask.IsCompleted)
+            if (statusChangesListenerTask != null && !statusChangesListenerTask.IsCompleted && !statusChanges.IsAddingCompleted)
                 return;
 
-            if (channelExceptionListenerTask != null && !channelExceptionListenerTask.IsCompleted)
+            if (channelExceptionListenerTask != null && !channelExceptionListenerTask.IsCompleted && !channelExceptions.IsAddingCompleted)
                 return;
 
             queueListenerCancellationTokenSource = new CancellationTokenSource();
