@@ -221,9 +221,9 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.Channel
 
         private void StartQueueListener()
         {
-            // If any listener from an earlier start is still running, its queues stay in use and
-            // nothing new is created.
-            if (this.protocolQueueListenerTask != null && !this.protocolQueueListenerTask.IsCompleted || this.statusChangesListenerTask != null && !this.statusChangesListenerTask.IsCompleted || this.channcelExceptionListenerTask != null && !this.channcelExceptionListenerTask.IsCompleted)
+            // If any listener from an earlier start is still running on queues that are still open,
+            // those queues stay in use and nothing new is created.
+            if ((this.protocolQueueListenerTask != null && !this.protocolQueueListenerTask.IsCompleted || this.statusChangesListenerTask != null && !this.statusChangesListenerTask.IsCompleted || this.channcelExceptionListenerTask != null && !this.channcelExceptionListenerTask.IsCompleted) && !this.receivedProtocols.IsAddingCompleted)
             {
                 return;
             }
@@ -258,10 +258,20 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.Channel
                     throw new Exception("Invalid protocol event generator class!");
                 }
                 ProtocolEvent temp = received;
-                this.OnProtocolReceived(temp);
-                // The event is disposed once all handlers return, so handlers must copy anything
-                // they need to keep.
-                temp.Dispose();
+                try
+                {
+                    this.OnProtocolReceived(temp);
+                }
+                catch (Exception ex)
+                {
+                    this.ChannelLog.Enqueue("Protocol handler exception: " + ex.Message);
+                }
+                finally
+                {
+                    // The event is disposed once all handlers return, so handlers must copy anything
+                    // they need to keep.
+                    temp.Dispose();
+                }
             }
         }
 
@@ -435,7 +445,9 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.Channel
 
                     if (incomingByteBufferDataList.Count > BufferSize)
                     {
-                        this.incomingByteBufferDataList.RemoveAt(0);
+                        int excess = this.incomingByteBufferDataList.Count - this.BufferSize;
+                        this.incomingByteBufferDataList.RemoveRange(0, excess);
+                        this.lastPosition = Math.Max(0, this.lastPosition - excess);
                     }
 
                     internalDataBuffer = incomingByteBufferDataList.ToArray();
@@ -462,6 +474,7 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.Channel
                     }
 
                     bool retry = false;
+                    bool aborted = false;
                     int position;
 
                     for (position = lastPosition; position < dataSize; position++)
@@ -500,6 +513,7 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.Channel
                                 {
                                     this.lastPosition++;
                                     retry = true;
+                                    aborted = true;
                                 }
                             }
                             else if (stopReceiving == Protocol.StreamControl.Complete)
@@ -543,8 +557,8 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.Channel
                     if (retry)
                     {
                         // -1 combines with the increment at the end of the loop, so the next pass
-                        // starts at index 0.
-                        lastPosition = -1;
+                        // starts at index 0. After an abort, the next pass starts one byte later.
+                        lastPosition = aborted ? lastPosition - 1 : -1;
                     }
 
                     // Unbuffered mode makes exactly one pass per chunk.
