@@ -145,7 +145,7 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting
         /// away, before any disconnect completes, so later state changes no longer reach this
         /// manager.
         /// </summary>
-        public async void Dispose()
+        public void Dispose()
         {
             var tasks = new List<Task>();
             foreach (var virtualDevice in devices)
@@ -153,7 +153,7 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting
                 tasks.Add(virtualDevice.DisconnectAsync());
                 virtualDevice.DeviceConnectionStateChanged -= Device_DeviceConnectionStateChanged;
             }
-            await Task.WhenAll(tasks);
+            Task.WhenAll(tasks).GetAwaiter().GetResult();
         }
 
         #region INotifyPropertyChanged
