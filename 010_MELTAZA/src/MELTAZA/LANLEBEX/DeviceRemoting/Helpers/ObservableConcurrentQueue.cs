@@ -41,7 +41,10 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.Helpers
         {
             var handler = CollectionChanged;
             if (handler == null) return;
-            context.Send((state) => { handler(this, e); }, null);
+            if (context == null)
+                handler(this, e);
+            else
+                context.Send((state) => { handler(this, e); }, null);
         }
     }
 }
