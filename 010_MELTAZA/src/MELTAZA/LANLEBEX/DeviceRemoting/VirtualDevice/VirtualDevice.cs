@@ -493,7 +493,7 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.VirtualDevice
                 await SubscribeToUnusedChannelsFromChannelContainer();
             }
             timerDeviceTimeout.IsEnabled = AutoDeviceTimeoutDetection;
-            timerAlive.IsEnabled = true;
+            timerAlive.IsEnabled = CheckAliveMethod != CheckAliveMethod.None;
         }
 
         private async void DedicatedChannelWhileConnecting_StatusChange(Channel.Channel channel, ChannelStatusChange status)
