@@ -345,12 +345,13 @@ namespace MELTAZA.LANLEBEX.Pnp
 
         /// <summary>
         /// Writes the string's characters and pads with zeros up to len. A string longer than len
-        /// is written in full and shifts every following field.
+        /// is cut to len characters.
         /// </summary>
         private void WriteString(BinaryWriter writer, string s, int len)
         {
-            writer.Write(AsciiEncoding.GetBytes(s), 0, s.Length);
-            for (int i = s.Length; i < len; i++)
+            int count = Math.Min(s.Length, len);
+            writer.Write(AsciiEncoding.GetBytes(s), 0, count);
+            for (int i = count; i < len; i++)
             {
                 writer.Write((byte)0);
             }
