@@ -1293,8 +1293,10 @@ namespace MELTAZA.LANLEBEX.Core.Timer
 			// at once.
 			HoldOn();
 
-			Cancellation = new CancellationTokenSource();
-			await Task.Run(() => OnRun(interval.Duration(), Cancellation.Token), Cancellation.Token);
+			var cancellation = new CancellationTokenSource();
+			Cancellation = cancellation;
+			var token = cancellation.Token;
+			await Task.Run(() => OnRun(interval.Duration(), token));
 		}
 
 		#endregion
