@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using ObteZa.Core.Services;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -708,12 +709,12 @@ namespace DaldeMex.ConsentService
                     queryParams.Add("userId", userId);
                 if (actionType.HasValue == true)
                     queryParams.Add("actionType", actionType.Value.ToString());
-                // DateTime? ToString uses the current culture's date format, so the text sent
-                // depends on the machine's culture settings.
+                // Dates are formatted with the invariant culture, so the text sent does not
+                // depend on the machine's culture settings.
                 if (startDate.HasValue == true)
-                    queryParams.Add("startDate", startDate.ToString());
+                    queryParams.Add("startDate", startDate.Value.ToString(CultureInfo.InvariantCulture));
                 if (endDate.HasValue == true)
-                    queryParams.Add("endDate", endDate.ToString());
+                    queryParams.Add("endDate", endDate.Value.ToString(CultureInfo.InvariantCulture));
                 if (string.IsNullOrEmpty(textSearch) == false)
                     queryParams.Add("textSearch", textSearch);
                 

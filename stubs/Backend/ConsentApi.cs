@@ -166,9 +166,9 @@ namespace Cockpit.Backend
             {
                 lock (store)
                 {
-                    // The client writes the dates in its current culture.
-                    DateTime? start = DateTime.TryParse(startDate, CultureInfo.CurrentCulture, DateTimeStyles.None, out var s) ? s : null;
-                    DateTime? end = DateTime.TryParse(endDate, CultureInfo.CurrentCulture, DateTimeStyles.None, out var e) ? e : null;
+                    // The client writes the dates in the invariant culture.
+                    DateTime? start = DateTime.TryParse(startDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out var s) ? s : null;
+                    DateTime? end = DateTime.TryParse(endDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out var e) ? e : null;
                     var logs = store.AuditLogs.Where(l => (userId == null || l.UserId == userId) && (actionType == null || l.Action == actionType)
                         && (start == null || l.TimeStamp >= start) && (end == null || l.TimeStamp <= end)
                         && (string.IsNullOrEmpty(textSearch) || l.EventData.Contains(textSearch, StringComparison.OrdinalIgnoreCase))).ToList();
