@@ -205,9 +205,9 @@ namespace MELTAZA.LANLEBEX.Storage.Core
             var sessionBlobs = await Database.GetAllAsync<BlobStorageEntity>(e => e.HasSessionLifetime == true);
             await Database.DeleteAllAsync(sessionBlobs);
 
-            // Blocks until all cleanup tasks finish; one that throws surfaces as an
-            // AggregateException.
-            Task.WaitAll(cleanups.Select(c => c.Invoke()).ToArray());
+            // Waits until all cleanup tasks finish; one that throws surfaces as its own
+            // exception.
+            await Task.WhenAll(cleanups.Select(c => c.Invoke()).ToArray());
         }
 
         public async Task<bool> Initialize()
