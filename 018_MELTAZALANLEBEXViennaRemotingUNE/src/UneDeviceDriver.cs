@@ -319,14 +319,13 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE
                     SendCommand(command.Command, command.Parameter);
                     return;
                 }
-            }
 
-            // The queue lock is taken only after the current-command lock has been released here.
-            // Elsewhere it is only ever nested inside that lock, never the reverse, so the two
-            // locks keep a single acquisition order.
-            lock (commandQueueLock)
-            {
-                deviceCommandQueue.Enqueue(command);
+                // The queue lock is nested inside the current-command lock here as everywhere
+                // else, never the reverse, so the two locks keep a single acquisition order.
+                lock (commandQueueLock)
+                {
+                    deviceCommandQueue.Enqueue(command);
+                }
             }
         }
 
@@ -388,6 +387,10 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE
             }
             catch (Exception)
             {
+                lock (currentDeviceCommandLock)
+                {
+                    currentDeviceCommand = null;
+                }
             }
 
             return base.OnProtocolReceived(ev);
