@@ -31,10 +31,7 @@ namespace MELTAZA.LANLEBEX.StandardControls.Extensions
 
                     if (layoutService != null)
                     {
-                        layoutService.OrientationDidChange += (object sender, OrientationDidChangeEventArgs args) =>
-                        {
-                            DeviceOrientationDidChange(args.Landscape);
-                        };
+                        layoutService.OrientationDidChange += OnOrientationDidChange;
                     }
                 }
 
@@ -49,6 +46,32 @@ namespace MELTAZA.LANLEBEX.StandardControls.Extensions
                 var masterDetail = Xamarin.Forms.Application.Current as MasterDetailApplication;
                 return masterDetail?.NavigationService;
             }
+        }
+
+        private void OnOrientationDidChange(object sender, OrientationDidChangeEventArgs args)
+        {
+            DeviceOrientationDidChange(args.Landscape);
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            if (layoutService != null)
+            {
+                layoutService.OrientationDidChange -= OnOrientationDidChange;
+                layoutService.OrientationDidChange += OnOrientationDidChange;
+            }
+        }
+
+        protected override void OnDisappearing()
+        {
+            if (layoutService != null)
+            {
+                layoutService.OrientationDidChange -= OnOrientationDidChange;
+            }
+
+            base.OnDisappearing();
         }
 
         public virtual void DeviceOrientationDidChange(bool landscape)
