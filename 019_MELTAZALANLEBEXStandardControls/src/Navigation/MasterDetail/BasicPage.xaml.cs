@@ -410,12 +410,14 @@ namespace MELTAZA.LANLEBEX.StandardControls.Navigation.MasterDetail
 
                 OBLightDialog dialogView = new OBLightDialog(title, message, cancellButtonText, yesButtonText, noButtonText, cancelButtonIsLight, yesButtonIsLight, noButtonIsLight, dialogMessageType);
 
+                CancellationTokenRegistration registration = default;
                 DialogResultEventHandler eventHandler = null;
                 // Unsubscribing comes first so a repeated click from the dialog is not routed back
                 // into this completed task.
                 eventHandler = result =>
                 {
                     dialogView.DialogResultAvailable -= eventHandler;
+                    registration.Dispose();
                     // Dismissing the popup and restoring menu sliding are posted to the main
                     // thread because the result or the cancel callback may arrive from another
                     // thread.
@@ -430,7 +432,7 @@ namespace MELTAZA.LANLEBEX.StandardControls.Navigation.MasterDetail
                 // Cancelling through CloseDialog completes the task with DialogResult.Null. It
                 // also unsubscribes the button handler, so a later click cannot complete the same
                 // task a second time.
-                showDialogCancellationTokenSource.Token.Register(() =>
+                registration = showDialogCancellationTokenSource.Token.Register(() =>
                 {
                     dialogView.DialogResultAvailable -= eventHandler;
                     Device.BeginInvokeOnMainThread(() =>
