@@ -48,7 +48,7 @@ namespace MELTAZA.LANLEBEX.StandardControls
         private const float heightRangeBarPoints = 15.0f;
 
         /// <summary>
-        /// This is set by the hit test on each touch start and is not cleared on touch end.
+        /// This is set by the hit test on each touch start and cleared on touch end.
         /// </summary>
         public bool SliderMarkerIsTouched { get; private set; } = false;
         /// <summary>
@@ -567,11 +567,12 @@ namespace MELTAZA.LANLEBEX.StandardControls
                 // This is rounded to three decimals. Example: 1080 / 360 gives 3.000.
                 pixelToPoints = (float)Math.Round(sliderRulerAndActualRangeBar.CanvasSize.Width / sliderRulerAndActualRangeBar.Width, 3);
 
-                // On timeout the method returns without creating paints or the side offset. The
-                // paint guard on the ratio then keeps the canvas blank.
+                // On timeout the method returns without creating paints or the side offset, and
+                // polls again on the next size change of the canvas.
                 if (stopWatch.ElapsedMilliseconds > 5000) //5 second timeout
                 {
                     stopWatch.Stop();
+                    sliderRulerAndActualRangeBar.SizeChanged += OnCanvasSizeChangedRetry;
                     return;
                 }
             }
@@ -587,6 +588,12 @@ namespace MELTAZA.LANLEBEX.StandardControls
             OffsetSidePixels = Convert.ToSingle(1.5 * SliderMarkerSize * pixelToPoints);
 
             RedrawSlider();
+        }
+
+        private void OnCanvasSizeChangedRetry(object sender, EventArgs e)
+        {
+            sliderRulerAndActualRangeBar.SizeChanged -= OnCanvasSizeChangedRetry;
+            InitializePixelToPointRatio();
         }
 
         /// <summary>
@@ -701,6 +708,7 @@ namespace MELTAZA.LANLEBEX.StandardControls
             if (!SliderMarkerIsTouched)
                 return;
 
+            SliderMarkerIsTouched = false;
             base.OnTouchEnded(x, y);
 
             // The dragged value is committed here. It then passes through the ActualValue
@@ -1196,8 +1204,8 @@ namespace MELTAZA.LANLEBEX.StandardControls
         {
             var steps = (int)value;
 
-            // Zero and negative steps are both stored as 0.
-            return steps <= 0 ? 0 : steps;
+            // Zero and negative steps are both stored as 1.
+            return steps <= 0 ? 1 : steps;
         }
 
         /// <summary>
