@@ -331,7 +331,7 @@ namespace MELTAZA.LANLEBEX.StandardControls
             // Example: 10 items give 550; if the list is only 400 tall, it asks for 550 - 27.5 =
             // 522.5 and scrolls. With one item, 55 - 27.5 is raised back to ROW_HEIGHT so a row
             // never shows cut in half.
-            var rowHeight = ItemsSource.Count * ROW_HEIGHT;
+            var rowHeight = (ItemsSource?.Count ?? 0) * ROW_HEIGHT;
             var listHeight = Convert.ToInt32(listView.Height);
 
             if (listHeight < rowHeight)
@@ -383,7 +383,11 @@ namespace MELTAZA.LANLEBEX.StandardControls
                 return;
 
             var slc = (OBScrollableListSelection)bindable;
-            ((DataTemplate)slc.ListView.ItemTemplate).Bindings.Add(OBCheckCell.FullTextProperty, new Binding((string)newValue));
+            var bindings = ((DataTemplate)slc.ListView.ItemTemplate).Bindings;
+            if (string.IsNullOrWhiteSpace((string)newValue))
+                bindings.Remove(OBCheckCell.FullTextProperty);
+            else
+                bindings[OBCheckCell.FullTextProperty] = new Binding((string)newValue);
             slc.ApplyFilter();
         }
 
@@ -422,7 +426,7 @@ namespace MELTAZA.LANLEBEX.StandardControls
         {
             // The list view gets no items until DisplayMemberPath is non-empty.
             if (string.IsNullOrEmpty(DisplayMemberPath)) return;
-            var enumerable = (from object x in this.itemSourceStore select x);
+            var enumerable = (from object x in (this.itemSourceStore ?? Enumerable.Empty<object>()) select x);
             if (string.IsNullOrEmpty(entrySearch.Text))
             {
                 this.ListView.ItemsSource = itemSourceStore;
