@@ -65,16 +65,18 @@ namespace MELTAZA.LANLEBEX.StandardControls.Services
                 preSelectedItem, displayMemberPath, okButtonIsLight, cancelButtonIsLight, description, useSearchBar, useOkButtonOnly, selectionRequired, searchBarPlaceHolder);
         }
 
-        public Task ShowError(string message, string title, string buttonText, Action afterHideCallback)
+        public async Task ShowError(string message, string title, string buttonText, Action afterHideCallback)
         {
-            return ShowDialog(title, message, buttonText);
+            await ShowDialog(title, message, buttonText);
+            afterHideCallback?.Invoke();
         }
 
-        public Task ShowError(Exception error, string title, string buttonText, Action afterHideCallback)
+        public async Task ShowError(Exception error, string title, string buttonText, Action afterHideCallback)
         {
             // ToString includes the exception type, message and stack trace, not just the message;
             // a null error throws.
-            return ShowDialog(title, error.ToString(), buttonText);
+            await ShowDialog(title, error.ToString(), buttonText);
+            afterHideCallback?.Invoke();
         }
 
         public Task ShowMessage(string message, string title)
@@ -82,9 +84,10 @@ namespace MELTAZA.LANLEBEX.StandardControls.Services
             return ShowDialog(title, message, "Ok");
         }
 
-        public Task ShowMessage(string message, string title, string buttonText, Action afterHideCallback)
+        public async Task ShowMessage(string message, string title, string buttonText, Action afterHideCallback)
         {
-            return ShowDialog(title, message, buttonText);
+            await ShowDialog(title, message, buttonText);
+            afterHideCallback?.Invoke();
         }
 
         public Task<bool> ShowMessage(string message, string title, string buttonConfirmText, string buttonCancelText, Action<bool> afterHideCallback)
@@ -94,7 +97,9 @@ namespace MELTAZA.LANLEBEX.StandardControls.Services
             return Task.Run(async () =>
             {
                 DialogResult res = await ShowDialog(title, message, buttonCancelText, buttonConfirmText);
-                return res == DialogResult.Ok;
+                var result = res == DialogResult.Ok;
+                afterHideCallback?.Invoke(result);
+                return result;
             });
         }
 
