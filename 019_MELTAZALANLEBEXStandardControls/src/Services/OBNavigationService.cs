@@ -169,11 +169,11 @@ namespace MELTAZA.LANLEBEX.StandardControls.Services
             Type newPageType = null;
 
             // Modal pages are closed before the regular stack is touched. Animation stays on
-            // unless Detail itself is a BasicPage with TransitionType.None.
+            // unless the top modal page is a BasicPage with TransitionType.None.
             if (Navigation.ModalStack.Count > 0)
             {
                 bool animatedTransisiton = true;
-                BasicPage currentBasicPage = CurrentPage as BasicPage;
+                BasicPage currentBasicPage = Navigation.ModalStack.Last() as BasicPage;
                 if (currentBasicPage != null)
                 {
                     animatedTransisiton = currentBasicPage.TransitionType != TransitionType.None;
@@ -193,7 +193,7 @@ namespace MELTAZA.LANLEBEX.StandardControls.Services
                 if (Navigation.NavigationStack.Count > 1)
                 {
                     bool animatedTransisiton = true;
-                    BasicPage currentBasicPage = CurrentPage as BasicPage;
+                    BasicPage currentBasicPage = Navigation.NavigationStack.Last() as BasicPage;
                     if (currentBasicPage != null)
                     {
                         animatedTransisiton = currentBasicPage.TransitionType != TransitionType.None;
