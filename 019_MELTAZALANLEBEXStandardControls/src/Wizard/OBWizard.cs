@@ -37,6 +37,7 @@ namespace MELTAZA.LANLEBEX.StandardControls.Wizard
 
         // Timers
         TimerTag _timerTag = null;
+        int _timerGeneration = 0;
 
         public OBWizard()
         {
@@ -250,10 +251,12 @@ namespace MELTAZA.LANLEBEX.StandardControls.Wizard
 
         /// <summary>
         /// Called from the Step setter with the new step. Step 0 or an out-of-range step leaves
-        /// newPage null, which the following member accesses do not allow.
+        /// newPage null, and then only the pages are signalled.
         /// </summary>
         public virtual void WizardPageSet( int nNewPageNo )
         {
+            SkipTimerStop();
+
             StackLayout wizardPageCtrlContainer = new StackLayout()
             {
                 Padding = new Thickness( 10d, 0, 10d, 32 ),
@@ -262,6 +265,11 @@ namespace MELTAZA.LANLEBEX.StandardControls.Wizard
             };
 
             OBWizardPage newPage = GetPageByWizardStep( nNewPageNo );
+            if ( newPage == null )
+            {
+                SignalPagesBeeingOpenedOrClosed( nNewPageNo );
+                return;
+            }
 
             if ( newPage.NextButtonShow == true )
             {
@@ -356,6 +364,7 @@ namespace MELTAZA.LANLEBEX.StandardControls.Wizard
         /// </summary>
         void OnWizardPageFinished( bool cancelled )
         {
+            SkipTimerStop();
             this._step = 0;
 
             // Passing -1 matches no index, so every page gets OnWizardPageClosed.
@@ -394,7 +403,7 @@ namespace MELTAZA.LANLEBEX.StandardControls.Wizard
         }
 
         /// <summary>
-        /// Step 0 or a negative step gives a negative index and throws instead of returning null.
+        /// Step 0 or a negative step returns null.
         /// </summary>
         public OBWizardPage GetPageByWizardStep(int nWizardStep)
         {
@@ -403,7 +412,7 @@ namespace MELTAZA.LANLEBEX.StandardControls.Wizard
             {
                 if (nWPArray.Length > 0)
                 {
-                    if (nWizardStep <= nWPArray.Length)
+                    if (nWizardStep > 0 && nWizardStep <= nWPArray.Length)
                     {
                         return nWPArray[nWizardStep - 1];
                     }
@@ -457,9 +466,9 @@ namespace MELTAZA.LANLEBEX.StandardControls.Wizard
         {
             TimerStop();
             _timerTag = new TimerTag( nSecondsDelay, nFunctionID, nCustomID );
-            // Ticks once per second. A timer started earlier keeps ticking on the new tag, so the
-            // countdown can run down faster than one step per second.
-            Device.StartTimer( TimeSpan.FromSeconds( 1 ), OnTickDeviceTmr );
+            // Ticks once per second. A timer started earlier ends on its next tick.
+            int nGeneration = ++_timerGeneration;
+            Device.StartTimer( TimeSpan.FromSeconds( 1 ), () => nGeneration == _timerGeneration && OnTickDeviceTmr() );
         }
 
         public bool OnTickDeviceTmr()
@@ -502,6 +511,12 @@ namespace MELTAZA.LANLEBEX.StandardControls.Wizard
         void TimerStop()
         {
             _timerTag = null;
+        }
+
+        void SkipTimerStop()
+        {
+            if ( _timerTag != null && _timerTag.FunctionalID == OBWizard.TIMER_SKIPTONEXTPAGE )
+                TimerStop();
         }
 
         void OnWizardPageTimeElapsed(int nCustomID)
