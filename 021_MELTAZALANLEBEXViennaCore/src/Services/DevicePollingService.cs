@@ -75,6 +75,10 @@ namespace MELTAZA.LANLEBEX.Vienna.Core.Services
                     await Task.Delay(PollingInterval, token);
                 }
             }
+            catch (Exception) when (!token.IsCancellationRequested)
+            {
+                IsPolling = false;
+            }
             catch
             {
             }
