@@ -188,9 +188,10 @@ namespace MELTAZA.LANLEBEX.Vienna.Core.Services
 
             // Cancels the token of any earlier connect helper so it stops waiting for a channel.
             connectCancellationTokenSource?.Cancel();
-            connectCancellationTokenSource = new CancellationTokenSource();
-            // Starts the work on a background task and returns at once; the caller's token is not
-            // passed on, only this service's own source.
+
+            connectCancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token);
+            // Starts the work on a background task and returns at once; the caller's token is
+            // linked into this service's own source.
             ConnectDeviceHelper(id, connectCancellationTokenSource.Token);
 
             return connectDeviceTaskCompletionSource.Task;
@@ -272,6 +273,7 @@ namespace MELTAZA.LANLEBEX.Vienna.Core.Services
         /// <param name="id">Identifier.</param>
         private void ConnectDeviceHelper(string id, CancellationToken token)
         {
+            var completionSource = connectDeviceTaskCompletionSource;
             Task.Run(async () =>
             {
                 try
@@ -286,7 +288,7 @@ namespace MELTAZA.LANLEBEX.Vienna.Core.Services
                         // The task fails with NullReferenceException when no channel was found;
                         // the throw after it only reaches the catch, where TrySetException does
                         // nothing more.
-                        connectDeviceTaskCompletionSource.TrySetException(new NullReferenceException());
+                        completionSource.TrySetException(new NullReferenceException());
                         throw new NullReferenceException();
                     }
 
@@ -296,7 +298,7 @@ namespace MELTAZA.LANLEBEX.Vienna.Core.Services
                 catch (Exception ex)
                 {
                     CancelDeviceScan();
-                    connectDeviceTaskCompletionSource.TrySetException(ex);
+                    completionSource.TrySetException(ex);
                 }
             });
         }
@@ -346,16 +348,21 @@ namespace MELTAZA.LANLEBEX.Vienna.Core.Services
                 }
             }
 
-            // When the classic manager exists, its answer is returned even if null, so the TIO
-            // manager is asked only when there is no classic manager.
+            // The classic manager is asked first; the TIO manager is asked when there is no
+            // classic manager or it finds no channel.
             if (bluetoothClassicManager != null)
             {
-                return await bluetoothClassicManager.RequestSpecificChannel(new ChannelFilter
+                var classicChannel = await bluetoothClassicManager.RequestSpecificChannel(new ChannelFilter
                 {
                     AddressCompareMethod = ChannelFilter.CompareMethod.Exactly,
                     AddressFilter = id
 
                 }, token);
+
+                if (classicChannel != null)
+                {
+                    return classicChannel;
+                }
             }
 
 
