@@ -207,9 +207,9 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
             // carries the TIO service.
             if (device?.Name != null)
             {
-                TioDataSource_Droid northPeripheral = FindExistingPeripheral(device.Address);
+                TioDataSource_Droid existingPeripheral = FindExistingPeripheral(device.Address);
 
-                if (northPeripheral == null) // new peripheral discovered
+                if (existingPeripheral == null) // new peripheral discovered
                 {
                     TioDataSource_Droid newDevice = new TioDataSource_Droid(device, advertisement);
                     DeviceList.Add(newDevice);
@@ -218,10 +218,10 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
                 else // existing peripheral discovered
                 {
                     // update peripheral and advertisement
-                    northPeripheral.UpdatePeripheral(device);
-                    northPeripheral.UpdatePeripheralAdvertisement(advertisement);
+                    existingPeripheral.UpdatePeripheral(device);
+                    existingPeripheral.UpdatePeripheralAdvertisement(advertisement);
 
-                    OnDeviceUpdated(northPeripheral);
+                    OnDeviceUpdated(existingPeripheral);
                 }
             }
 
@@ -230,13 +230,13 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.TIO
 
         private TioDataSource_Droid FindExistingPeripheral(string peripheralAddress)
         {
-            foreach (TioDataSource_Droid northPeripheral in DeviceList)
+            foreach (TioDataSource_Droid existingPeripheral in DeviceList)
             {
                 // Matching is by address only; a later sighting under a new name updates the
                 // existing entry rather than adding a second one.
-                if (northPeripheral.Address.Equals(peripheralAddress))
+                if (existingPeripheral.Address.Equals(peripheralAddress))
                 {
-                    return northPeripheral;
+                    return existingPeripheral;
                 }
             }
 
