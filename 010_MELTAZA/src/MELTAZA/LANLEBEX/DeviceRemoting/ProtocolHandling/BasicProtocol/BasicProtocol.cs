@@ -60,7 +60,7 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.ProtocolHandling.BasicProtocol
             len = new IntegerProtocolItem { BufferSize = 2 };
             lenXor = new IntegerProtocolItem { BufferSize = 2 };
             buffer = new BufferProtocolItem();
-            validator = new Crc16DataValidatorProtocolItem(MAX_PROT_SIZE_CONNECTED) { Width = 2, Flip = true };
+            validator = new Crc16DataValidatorProtocolItem(MAX_PROT_SIZE_CONNECTED) { Width = CRC16_DEFAULT_WIDTH, Flip = true };
             ItemsIn.Clear();
             ItemsIn.Add(len);
             ItemsIn.Add(lenXor);
@@ -70,7 +70,7 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.ProtocolHandling.BasicProtocol
             lenOut = new IntegerProtocolItem { BufferSize = 2 };
             lenOutXor = new IntegerProtocolItem { BufferSize = 2 };
             bufferOut = new BufferProtocolItem();
-            validatorOut = new Crc16DataValidatorProtocolItem(MAX_PROT_SIZE_CONNECTED){ Width=2, Flip = false};
+            validatorOut = new Crc16DataValidatorProtocolItem(MAX_PROT_SIZE_CONNECTED){ Width = CRC16_DEFAULT_WIDTH, Flip = false};
 
             ItemsOut.Clear();
             ItemsOut.Add(lenOut);
@@ -134,14 +134,14 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.ProtocolHandling.BasicProtocol
                     case 1:
                         if (lenXor.Receive(data) == ProtocolControl.Next)
                         {
-                            UInt16 initValue = (UInt16)(len.Value);
-                            UInt16 xorInitValue = (UInt16)~initValue;
-                            UInt16 initValueOut = (UInt16)lenXor.Value;
+                            UInt16 length = (UInt16)(len.Value);
+                            UInt16 expectedLengthXor = (UInt16)~length;
+                            UInt16 receivedLengthXor = (UInt16)lenXor.Value;
 
 
-                            if (xorInitValue == initValueOut)
+                            if (expectedLengthXor == receivedLengthXor)
                             {
-                                buffer.BufferSize = len.Value - 2; // Minus CRC bytes
+                                buffer.BufferSize = len.Value - CRC16_DEFAULT_WIDTH; // Minus CRC bytes
                                 currentStepInReceivingStatemachine++;
 
                             }
