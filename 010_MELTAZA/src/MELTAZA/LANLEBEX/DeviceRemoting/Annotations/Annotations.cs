@@ -29,7 +29,7 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.Annotations
     
     #endregion
 
-    #region ImplNatureflags enum
+    #region ImplKindFlags enum
 
     /// <summary>
     /// Indicates the kind of implicit usage.
