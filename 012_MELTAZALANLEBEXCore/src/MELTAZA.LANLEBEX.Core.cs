@@ -583,10 +583,10 @@ namespace MELTAZA.LANLEBEX.Core.Trace
 
 			// DeclaringType can be null for some methods, in which case the brackets stay empty,
 			// for example "Method: <<Void Foo()>> in []".
-			var methodFullName = methodInfo.DeclaringType?.FullName ?? string.Empty;
+			var declaringTypeName = methodInfo.DeclaringType?.FullName ?? string.Empty;
 
 			var actualAdditionalInfo = !string.IsNullOrEmpty(additionalInfo) ? " " + additionalInfo : string.Empty;
-			return string.Format("Method: <<{0}>> in [{1}]{2}", methodInfo, methodFullName, actualAdditionalInfo);
+			return string.Format("Method: <<{0}>> in [{1}]{2}", methodInfo, declaringTypeName, actualAdditionalInfo);
 		}
 
 		/// <summary>
