@@ -29,10 +29,10 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.Helpers
 
         public new bool TryDequeue(out T result)
         {
-            var isTrue = base.TryDequeue(out result);
-            if (isTrue)
+            var dequeued = base.TryDequeue(out result);
+            if (dequeued)
                 OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, result));
-            return isTrue;
+            return dequeued;
         }
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
