@@ -257,10 +257,9 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.Channel
                 {
                     throw new Exception("Invalid protocol event generator class!");
                 }
-                ProtocolEvent temp = received;
                 try
                 {
-                    this.OnProtocolReceived(temp);
+                    this.OnProtocolReceived(received);
                 }
                 catch (Exception ex)
                 {
@@ -270,7 +269,7 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.Channel
                 {
                     // The event is disposed once all handlers return, so handlers must copy anything
                     // they need to keep.
-                    temp.Dispose();
+                    received.Dispose();
                 }
             }
         }
@@ -285,9 +284,9 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.Channel
 
         private void ReadFromChannelExceptions()
         {
-            foreach (ChannelException status in this.channelExceptions.GetConsumingEnumerable())
+            foreach (ChannelException exception in this.channelExceptions.GetConsumingEnumerable())
             {
-                this.OnChannelExceptionOccurred(status);
+                this.OnChannelExceptionOccurred(exception);
             }
         }
 
