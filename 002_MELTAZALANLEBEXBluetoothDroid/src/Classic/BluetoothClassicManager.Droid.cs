@@ -175,13 +175,13 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
             {
                 // The matching handler removes itself first so that later results in the same scan
                 // cannot trigger it again.
-                if (!Validate(filter, ((IVirtualDataSource)device).Name, device.Address)) return;
+                if (!Validate(filter, device.Name, device.Address)) return;
                 this.DeviceDiscovered -= onDeviceDiscovered;
                 this.StopScan();
                 this.requestSpecificChannelRunning = false;
                 tcs.TrySetResult(new Channel
                 {
-                    Source = (IVirtualDataSource)device
+                    Source = device
                 });
             }
 
