@@ -184,7 +184,7 @@ namespace MELTAZA.LANLEBEX.Pnp
             this.StructureVersion = version;
             // Blocks newer than version 7 are not parsed; only Error is set and all other fields
             // keep their previous values.
-            if (version > 7)
+            if (version > STRUCTURE_VERSION)
             {
                 this.Error = PnpError.DeviceToNew;
                 return;
@@ -213,17 +213,17 @@ namespace MELTAZA.LANLEBEX.Pnp
 
             // Text fields are fixed-width and zero-padded; everything from the first NUL is cut
             // off.
-            this.vendorId = AsciiEncoding.GetString(reader.ReadBytes(10));
+            this.vendorId = AsciiEncoding.GetString(reader.ReadBytes(VENDOR_LENGTH));
             this.RemoveZero(ref this.vendorId);
-            this.deviceClassId = AsciiEncoding.GetString(reader.ReadBytes(10));
+            this.deviceClassId = AsciiEncoding.GetString(reader.ReadBytes(CLASSID_LENGTH));
             this.RemoveZero(ref this.deviceClassId);
-            this.deviceId = AsciiEncoding.GetString(reader.ReadBytes(10));
+            this.deviceId = AsciiEncoding.GetString(reader.ReadBytes(DEVICEID_LENGTH));
             this.RemoveZero(ref this.deviceId);
-            this.programmer = AsciiEncoding.GetString(reader.ReadBytes(10));
+            this.programmer = AsciiEncoding.GetString(reader.ReadBytes(PROGRAMMER_LENGTH));
             this.RemoveZero(ref this.programmer);
             this.serial = AsciiEncoding.GetString(reader.ReadBytes(SERIAL_LENGTH));
             this.RemoveZero(ref this.serial);
-            byte[] bytes = reader.ReadBytes(10);
+            byte[] bytes = reader.ReadBytes(PASSWORD_LENGTH);
             this.PassWord = AsciiEncoding.GetString(bytes);
             // The password is trimmed of leading and trailing NUL characters instead of being cut
             // at the first one, so an embedded NUL survives.
@@ -299,12 +299,12 @@ namespace MELTAZA.LANLEBEX.Pnp
                 this.WriterVersionFloat2(writer, this.BootVersion);
             }
 
-            this.WriteString(writer, this.vendorId, 10);
-            this.WriteString(writer, this.deviceClassId, 10);
-            this.WriteString(writer, this.deviceId, 10);
-            this.WriteString(writer, this.programmer, 10);
+            this.WriteString(writer, this.vendorId, VENDOR_LENGTH);
+            this.WriteString(writer, this.deviceClassId, CLASSID_LENGTH);
+            this.WriteString(writer, this.deviceId, DEVICEID_LENGTH);
+            this.WriteString(writer, this.programmer, PROGRAMMER_LENGTH);
             this.WriteString(writer, this.serial, SERIAL_LENGTH);
-            this.WriteString(writer, this.PassWord, 10);
+            this.WriteString(writer, this.PassWord, PASSWORD_LENGTH);
             writer.Write(this.BslCommand);
             if (this.StructureVersion >= 7)
             {
