@@ -236,14 +236,12 @@ namespace MELTAZA.LANLEBEX.Pnp
                     {
                         // ReadBytes returns fewer than Count bytes if the stream ends first, so
                         // the array can come back short.
-                        var data = reader.ReadBytes(Count);
-                        Data = data;
+                        Data = reader.ReadBytes(Count);
                         return;
                     }
                 case PnpDataType.String:
                     {
-                        var data = reader.ReadBytes(Count);
-                        Data = data;
+                        Data = reader.ReadBytes(Count);
                         return;
                     }
                 case PnpDataType.Single:
@@ -278,50 +276,42 @@ namespace MELTAZA.LANLEBEX.Pnp
             {
                 case PnpDataType.UInt16:
                     {
-                        var data = new ushort[Count];
-                        Data = data;
+                        Data = new ushort[Count];
                         return;
                     }
                 case PnpDataType.Int16:
                     {
-                        var data = new short[Count];
-                        Data = data;
+                        Data = new short[Count];
                         return;
                     }
                 case PnpDataType.UInt32:
                     {
-                        var data = new uint[Count];
-                        Data = data;
+                        Data = new uint[Count];
                         return;
                     }
                 case PnpDataType.Int32:
                     {
-                        var data = new int[Count];
-                        Data = data;
+                        Data = new int[Count];
                         return;
                     }
                 case PnpDataType.Byte:
                     {
-                        var data = new byte[Count];
-                        Data = data;
+                        Data = new byte[Count];
                         return;
                     }
                 case PnpDataType.String:
                     {
-                        var data = new byte[Count];
-                        Data = data;
+                        Data = new byte[Count];
                         return;
                     }
                 case PnpDataType.Single:
                     {
-                        var data = new float[Count];
-                        Data = data;
+                        Data = new float[Count];
                         return;
                     }
                 case PnpDataType.Double:
                     {
-                        var data = new double[Count];
-                        Data = data;
+                        Data = new double[Count];
                         return;
                     }
             }
