@@ -544,7 +544,7 @@ namespace MELTAZA.LANLEBEX.Pnp
                     }
 
                     this.IncomingProtocolCount += 1L;
-                    this.IncomingPayloadBytesCount += (long)this.BufferIn.BufferSize;
+                    this.IncomingPayloadBytesCount += this.BufferIn.BufferSize;
                     ev = new StandardProtocolEvent(this.Parent, this, this.BufferIn, this.iCmd);
                     return StreamControl.Complete;
                 }
