@@ -33,9 +33,7 @@ namespace MELTAZA.LANLEBEX.Storage.Droid
             var documentsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
             // The name must not carry an extension; "Main" becomes ".../Main.db3".
-            var composedPath = Path.Combine(documentsPath, $"{databaseName}.db3");
-
-            return composedPath;
+            return Path.Combine(documentsPath, $"{databaseName}.db3");
         }
 
         #endregion method overrides
