@@ -16,14 +16,13 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Commands
 
         protected override DateTime OnSuccess(MemoryStream data)
         {
-            // Reply bytes are read in order h, min, sec, then a fourth byte.
-            var h = data.ReadByte();
-            var min = data.ReadByte();
-            var sec = data.ReadByte();
-            // Arguments go to DateTime as year, month, day, hour, so the fourth byte becomes the
-            // year and h the hour; out-of-range values throw ArgumentOutOfRangeException.
-            var it = new DateTime(data.ReadByte(), sec, min, h, 0, 0);
-            return it;
+            // Reply bytes are read in order hour, day, month, then the year as a fourth byte.
+            var hour = data.ReadByte();
+            var day = data.ReadByte();
+            var month = data.ReadByte();
+            // Arguments go to DateTime as year, month, day, hour; out-of-range values throw
+            // ArgumentOutOfRangeException.
+            return new DateTime(data.ReadByte(), month, day, hour, 0, 0);
         }
 
         protected override DateTime OnError(MemoryStream data)
