@@ -49,7 +49,7 @@ namespace ObteZa.ActivityData.Services
 
 				// Logs on either day boundary fall into both days; GeniumX4 logs without counters
 				// or timers are left out, since they cannot give differences.
-				List<RawActivityDataModel> frames = logs
+				List<RawActivityDataModel> dayLogs = logs
 					.Where(log => log.CreationDate >= startOfDay && log.CreationDate <= endOfDay && (!DeviceHelper.IsDeviceType(log.ProductName, DeviceTypes.GeniumX4) || (log.Counter?.Any() == true && log.Timer?.Any() == true)))
 					.ToList();
 
@@ -57,7 +57,7 @@ namespace ObteZa.ActivityData.Services
 				// Frames run from one log time to the next, so frames are contiguous and cover the
 				// whole day; zero-length frames from equal timestamps are dropped.
 				DateTime previousLogDate = startOfDay;
-				foreach (RawActivityDataModel log in frames)
+				foreach (RawActivityDataModel log in dayLogs)
 				{
 					var logFrame = new LogFrame(previousLogDate, log.CreationDate);
 					if (logFrame.EndDate > logFrame.StartDate)
@@ -104,27 +104,27 @@ namespace ObteZa.ActivityData.Services
 				// Quality is a mean weighted by frame length: a 6 h frame at 1.0 and an 18 h frame
 				// at 0.2 give 0.4.
 				double quality = 0d;
-				long dataQualityWeightedWithFrameLength = 0;
+				long totalFrameTicks = 0;
 				foreach (LogFrame frame in logFrames)
 				{
 					if (frame.Entries.Count > 0)
 					{
 						ActivityDataEntry best = GetBestData(frame.Entries);
 						quality += best.DataQuality * frame.FrameSpan.Ticks;
-						dataQualityWeightedWithFrameLength += frame.FrameSpan.Ticks;
+						totalFrameTicks += frame.FrameSpan.Ticks;
 						entry.AddValues(best);
 					}
 				}
 
 				// With includeEmptyEntries and no data the weight is zero, so the division gives
 				// NaN and IsCalculated is false.
-				if (includeEmptyEntries || dataQualityWeightedWithFrameLength > 0)
+				if (includeEmptyEntries || totalFrameTicks > 0)
 				{
 					if (includeDetails)
 					{
 						entry.LogFrames = logFrames;
 					}
-					quality /= dataQualityWeightedWithFrameLength;
+					quality /= totalFrameTicks;
 					// Values counted as mostly prorated rather than measured when the weighted
 					// tick ratio is below 0.5.
 					entry.IsCalculated = quality < 0.5;
