@@ -150,8 +150,7 @@ namespace ObteZa.ActivityData.Calculators
         private double StandInH(uint timerStand)
         {
             // 360000 hundredths of a second make one hour.
-            double dur = timerStand / (3.6 * Math.Pow(10, 5));
-            return dur;
+            return timerStand / (3.6 * Math.Pow(10, 5));
         }
         private double StairInH(Dictionary<string, uint> counter, List<double> stepTimes)
         {

@@ -140,9 +140,8 @@ namespace ObteZa.ActivityData.Calculators
         {
             // Unlike C-Leg, stairs up of counter 2 count too, at 2.3 s per stride, with counter 11
             // at 1.1 s.
-            double result = (counter[ACTIVITYCOUNTER2] * stepTimes[2] +
+            return (counter[ACTIVITYCOUNTER2] * stepTimes[2] +
                 counter[ACTIVITYCOUNTER11] * stepTimes[11]) / (3.6 * Math.Pow(10, 3));
-            return result;
         }
 
         private double MyModesInH(RawActivityDataModel calcModel)

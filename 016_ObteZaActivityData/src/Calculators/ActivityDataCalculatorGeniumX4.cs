@@ -128,9 +128,8 @@ namespace ObteZa.ActivityData.Calculators
         {
             // Stairs up use item 8 with the step time at position 1, stairs down use item 17 with
             // the step time at position 9.
-            double result = (counter[ACTIVITYITEM8] * stepTimes[1] +
+            return (counter[ACTIVITYITEM8] * stepTimes[1] +
                 counter[ACTIVITYITEM17] * stepTimes[9]) / 3600.0;
-            return result;
         }
 
         private double MyModesInH(RawActivityDataModel calcModel)
