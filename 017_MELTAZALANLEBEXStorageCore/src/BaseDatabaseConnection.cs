@@ -30,9 +30,7 @@ namespace MELTAZA.LANLEBEX.Storage.Core
 
             // The second argument stores DateTime values as ticks; the key is passed on every
             // open, so each connection uses the same key.
-            SQLiteAsyncConnection conn = new SQLiteAsyncConnection(new SQLiteConnectionString(GetDatabasePath(databaseName), true, encryption));
-
-            return conn;
+            return new SQLiteAsyncConnection(new SQLiteConnectionString(GetDatabasePath(databaseName), true, encryption));
         }
 
         public bool DeleteDatabase(string databaseName)
