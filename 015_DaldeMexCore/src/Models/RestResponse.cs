@@ -65,8 +65,7 @@ namespace DaldeMex.Core.Models
             {
                 try
                 {
-                    var result = JsonConvert.DeserializeObject<TResult>(responseAsString);
-                    restResponse.Content = result;
+                    restResponse.Content = JsonConvert.DeserializeObject<TResult>(responseAsString);
                 }
                 catch (Exception)
                 {
