@@ -33,8 +33,7 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Commands
         protected override bool OnProtocolEventReceived(MemoryStream data)
         {
             // Success only when the first reply byte is the ASCII character 'd'.
-            var memStreamRes = data.ReadByte();
-            return memStreamRes == 'd';
+            return data.ReadByte() == 'd';
         }
     }
 }

@@ -20,8 +20,7 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Commands
             // Counts only the bytes left after the current position.
             var bytesCount = (uint)(data.Length - data.Position);
             // Copying starts at offset 0, not at the current position.
-            var result = data.MemoryStreamToByteBuffer(0, bytesCount);
-            return result;
+            return data.MemoryStreamToByteBuffer(0, bytesCount);
         }
 
         protected override byte[] OnError(MemoryStream data)

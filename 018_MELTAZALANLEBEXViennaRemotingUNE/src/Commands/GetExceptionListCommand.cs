@@ -21,8 +21,7 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Commands
             data.Position = 2;
             var bytesCount = ((uint)data.Length - 2);
             // The copy offset is 0 although the position is 2.
-            var result = data.MemoryStreamToByteBuffer(0, bytesCount);
-            return result;
+            return data.MemoryStreamToByteBuffer(0, bytesCount);
         }
 
         protected override byte[] OnError(MemoryStream data)

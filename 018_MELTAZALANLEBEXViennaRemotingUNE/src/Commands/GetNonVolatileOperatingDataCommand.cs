@@ -20,8 +20,7 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Commands
             data.Position = 2;
             // The cast to uint makes a reply under 2 bytes wrap to a huge count.
             var bytesCount = ((uint)data.Length - 2);
-            var result = data.MemoryStreamToByteBuffer(0, bytesCount);
-            return result;
+            return data.MemoryStreamToByteBuffer(0, bytesCount);
         }
 
         protected override byte[] OnError(MemoryStream data)

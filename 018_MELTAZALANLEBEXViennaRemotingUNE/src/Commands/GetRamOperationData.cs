@@ -20,8 +20,7 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Commands
             data.Position = 2;
             // Payload length is the reply length minus two; shorter replies wrap in uint.
             var bytesCount = ((uint)data.Length - 2);
-            var result = data.MemoryStreamToByteBuffer(0, bytesCount);
-            return result;
+            return data.MemoryStreamToByteBuffer(0, bytesCount);
         }
 
         protected override byte[] OnError(MemoryStream data)

@@ -20,8 +20,7 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Commands
             data.Position = 2;
             // Under 2 bytes of reply the uint count wraps instead of going negative.
             var bytesCount = ((uint)data.Length - 2);
-            var result = data.MemoryStreamToByteBuffer(0, bytesCount);
-            return result;
+            return data.MemoryStreamToByteBuffer(0, bytesCount);
         }
 
         protected override byte[] OnError(MemoryStream data)
