@@ -101,15 +101,12 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE
         public async Task<UneDevice> LoadDeviceConfigAsync(Action<double> progress, TimeSpan? timeout = null,
                                                            CancellationToken cancellationToken = default(CancellationToken))
         {
-            var xmlStopwatch = new Stopwatch();
-            xmlStopwatch.Start();
             var xml0 = await ReadXmlAsync("ba", 0, timeout, cancellationToken);
             progress(0.33);
             var xml1 = await ReadXmlAsync("ba", 1, timeout, cancellationToken);
             progress(0.66);
             var xmlSliders = await ReadXmlAsync("sd", -1, timeout, cancellationToken);
             progress(0.90);
-            xmlStopwatch.Stop();
 
             try
             {
