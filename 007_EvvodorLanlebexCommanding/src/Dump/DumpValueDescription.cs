@@ -48,7 +48,7 @@ namespace Evvodor.Lanlebex.Commanding.Dump
         private static string ReadFixedLengthStringAndRemoveZeros(BinaryReader reader, int length)
         {
             var bytes = reader.ReadBytes(length);
-            var cleanBytes = bytes.Select(x => x).Where(x => x != 0).ToArray();
+            var cleanBytes = bytes.Where(x => x != 0).ToArray();
             return Encoding.ASCII.GetString(cleanBytes);
         }
 
