@@ -82,9 +82,9 @@ namespace MELTAZA.LANLEBEX.ViennaRemoting.UNE.Parser
             {
                 int index = XmlParser.ParseUnsigned16BitHexElement(sliderElement.Element("ind"));
                 int stype = XmlParser.ParseUnsigned16BitHexElement(sliderElement.Element("mod"));
-                // A type 8 slider is not a setting; it only marks deep sleep support, and its
+                // A sleep slider is not a setting; it only marks deep sleep support, and its
                 // index is kept so modes can flag it.
-                if(stype == 8)
+                if(stype == (int)SliderType.Sleep)
                 {
                     // Deep Sleep slider.
                     result.DeepSleep = true;
