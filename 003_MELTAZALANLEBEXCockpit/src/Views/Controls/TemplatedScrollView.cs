@@ -21,17 +21,17 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.Controls
         /// </summary>
         private static void BindingPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            bool? isNewINotifyCollectionChanged = oldValue?.GetType().GetTypeInfo().ImplementedInterfaces.Any(i => i == typeof(INotifyCollectionChanged));
-            bool? isOldINotifyCollectionChanged = newValue?.GetType().GetTypeInfo().ImplementedInterfaces.Any(i => i == typeof(INotifyCollectionChanged));
+            bool? isOldINotifyCollectionChanged = oldValue?.GetType().GetTypeInfo().ImplementedInterfaces.Any(i => i == typeof(INotifyCollectionChanged));
+            bool? isNewINotifyCollectionChanged = newValue?.GetType().GetTypeInfo().ImplementedInterfaces.Any(i => i == typeof(INotifyCollectionChanged));
             var repeater = (TemplatedScrollView)bindable;
-            if (isNewINotifyCollectionChanged == true)
+            if (isOldINotifyCollectionChanged == true)
             {
                 var collectionChanged = oldValue as INotifyCollectionChanged;
                 if (collectionChanged != null)
                     collectionChanged.CollectionChanged -= repeater.OnCollectionChanged;
             }
 
-            if (isOldINotifyCollectionChanged == true)
+            if (isNewINotifyCollectionChanged == true)
             {
                 var collectionChanged = newValue as INotifyCollectionChanged;
                 if (collectionChanged != null)
