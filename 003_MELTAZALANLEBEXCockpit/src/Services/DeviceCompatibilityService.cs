@@ -151,12 +151,12 @@ namespace MELTAZA.LANLEBEX.Cockpit.Services
             }
         }
 
-        private static bool CheckDevice(DeviceItem deviceList, string ruleSet, string interfaceVersion)
+        private static bool CheckDevice(DeviceItem deviceItem, string ruleSet, string interfaceVersion)
         {
             // Both checks always run; the device is compatible only if ruleset and interface both
             // pass.
-            var ruleSetAllowed = CheckListSet(deviceList.Ruleset, ruleSet);
-            var interfaceAllowed = CheckListSet(deviceList.Interface, interfaceVersion);
+            var ruleSetAllowed = CheckListSet(deviceItem.Ruleset, ruleSet);
+            var interfaceAllowed = CheckListSet(deviceItem.Interface, interfaceVersion);
             
             return ruleSetAllowed && interfaceAllowed;
         }
@@ -304,9 +304,9 @@ namespace MELTAZA.LANLEBEX.Cockpit.Services
             }
         }
 
-        private async Task ReplaceLocalListAsync(string file)
+        private async Task ReplaceLocalListAsync(string json)
         {
-            if (file == null)
+            if (json == null)
                 return;
 
             try
@@ -315,7 +315,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Services
                 // leave a partial file.
                 await using var outputFile = File.Create(appStorageListPath);
                 await using var streamWriter = new StreamWriter(outputFile);
-                await streamWriter.WriteAsync(file);
+                await streamWriter.WriteAsync(json);
                 streamWriter.Close();
             }
             catch (Exception e)
@@ -326,9 +326,9 @@ namespace MELTAZA.LANLEBEX.Cockpit.Services
 
         private async Task<string> RetrieveLocalFirmwareListAsync()
         {
-            var filePath = GetStreamToAppStorageFile(appStorageListPath);
+            var fileStream = GetStreamToAppStorageFile(appStorageListPath);
 
-            return await ReadFirmwareListFromStreamAsync(filePath);
+            return await ReadFirmwareListFromStreamAsync(fileStream);
         }
     }
 }
