@@ -38,13 +38,13 @@ namespace MELTAZA.LANLEBEX.Cockpit.Controls
 
         private void UpdateContent()
         {
-            var bindableObject = ItemTemplate;
+            var itemTemplate = ItemTemplate;
 
-            if (bindableObject != null)
+            if (itemTemplate != null)
             {
                 // The cast throws when the template produces something other than a View, such as
                 // a Cell.
-                View content = (View)bindableObject.CreateContent();
+                View content = (View)itemTemplate.CreateContent();
                 Content = content; 
             }
             else
