@@ -121,13 +121,13 @@ namespace MELTAZA.LANLEBEX.Cockpit.Localization
         {
 
             // Returns a copy so callers cannot change the internal list.
-            var copiedSupportedLanguages = supportedLanguages;
-            if (copiedSupportedLanguages is null)
+            var languages = supportedLanguages;
+            if (languages is null)
             {
                 return null;
             }
 
-            return copiedSupportedLanguages.ToList();
+            return languages.ToList();
         }
 
 
