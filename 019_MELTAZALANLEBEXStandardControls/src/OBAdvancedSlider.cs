@@ -425,8 +425,8 @@ namespace MELTAZA.LANLEBEX.StandardControls
             HorizontalOptions = LayoutOptions.FillAndExpand;
 
 
-            float low = 20f * pixelToPoints;
-            float high = 8.0f * pixelToPoints;
+            float labelShiftX = 20f * pixelToPoints;
+            float labelShiftY = 8.0f * pixelToPoints;
 
             var labelStyle = new Style(typeof(OBLabel))
             {
@@ -458,8 +458,8 @@ namespace MELTAZA.LANLEBEX.StandardControls
                 WidthRequest = 50.0,
                 HorizontalOptions = LayoutOptions.Start,
                 VerticalTextAlignment = TextAlignment.Center,
-                TranslationY = high, //temp until the sizes work out
-                TranslationX = -low,
+                TranslationY = labelShiftY, //temp until the sizes work out
+                TranslationX = -labelShiftX,
                 Style = (Style)Resources["sliderLabelStyle"]
             };
 
@@ -470,7 +470,7 @@ namespace MELTAZA.LANLEBEX.StandardControls
                 HorizontalOptions = LayoutOptions.Start,
                 VerticalOptions = LayoutOptions.End,
                 VerticalTextAlignment = TextAlignment.End,
-                TranslationX = -low,
+                TranslationX = -labelShiftX,
                 Style = (Style)Resources["sliderLabelStyle"]
             };
 
@@ -480,8 +480,8 @@ namespace MELTAZA.LANLEBEX.StandardControls
                 HorizontalOptions = LayoutOptions.End,
                 VerticalTextAlignment = TextAlignment.Center,
                 HorizontalTextAlignment = TextAlignment.End,
-                TranslationY = high, //temp until the sizes work out
-                TranslationX = low,
+                TranslationY = labelShiftY, //temp until the sizes work out
+                TranslationX = labelShiftX,
                 Style = (Style)Resources["sliderLabelStyle"]
             };
 
@@ -493,7 +493,7 @@ namespace MELTAZA.LANLEBEX.StandardControls
                 VerticalOptions = LayoutOptions.End,
                 VerticalTextAlignment = TextAlignment.End,
                 HorizontalTextAlignment = TextAlignment.End,
-                TranslationX = low,
+                TranslationX = labelShiftX,
                 Style = (Style)Resources["sliderLabelStyle"]
             };
 
@@ -959,8 +959,7 @@ namespace MELTAZA.LANLEBEX.StandardControls
             int rangeOfRequiredValueMax = RangeMaxValue;
             int rangeOfRequiredValueMin = RangeMinValue;
             int adjustedOffset = AdjustedOffset;
-            // numberSteps holds the step size here, not a count.
-            int numberSteps = SliderStepValue;
+            int stepSize = SliderStepValue;
 
             // The marker is drawn from the dragged value, not ActualValue, so the marker follows
             // the finger before the value is committed.
@@ -1011,7 +1010,7 @@ namespace MELTAZA.LANLEBEX.StandardControls
             if (ShowSteps)
             {
                 // This is the interval count, range / step. Example: 100 / 10 gives 10 intervals.
-                var numberIntervalls = (int)Math.Round((double)(rangeOfRequiredValueMax - rangeOfRequiredValueMin) / numberSteps);
+                var numberIntervalls = (int)Math.Round((double)(rangeOfRequiredValueMax - rangeOfRequiredValueMin) / stepSize);
                 float distanceIntervalDevice = (canvas.DeviceClipBounds.Width - 2.0f * OffsetSidePixels) / numberIntervalls;
                 // Ticks are drawn only at the inner steps, from 1 to count-1. The two ends are
                 // left to the min and max ticks.
@@ -1218,8 +1217,7 @@ namespace MELTAZA.LANLEBEX.StandardControls
             // This maps value units to pixels across the ruler without its margins. Example: 900
             // px usable over a range of 100 maps 50 to 450 px. CanvasSize is 0 before the first
             // layout, so the result is 0 until then.
-            float pixel = (sliderRulerAndActualRangeBar.CanvasSize.Width - 2.0f * OffsetSidePixels) * valueIn / (RangeMaxValue - RangeMinValue);
-            return pixel;
+            return (sliderRulerAndActualRangeBar.CanvasSize.Width - 2.0f * OffsetSidePixels) * valueIn / (RangeMaxValue - RangeMinValue);
         }
     }
 }
