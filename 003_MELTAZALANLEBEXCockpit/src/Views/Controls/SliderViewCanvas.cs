@@ -129,10 +129,10 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.Controls
         }
 
         /// <summary>
-        /// Draws nothing, not even a clear, while pointsToPixel is not positive. An mCurrentValue
+        /// Draws nothing, not even a clear, while pointsToPixel is not positive. An adjustedOffset
         /// of int.MinValue means there is no adjusted value; otherwise it is an offset from actual.
         /// </summary>
-        public void Draw(SKCanvas canvas, int mCurrentValue)
+        public void Draw(SKCanvas canvas, int adjustedOffset)
         {
             // canvas bounds, y unused
             if (pointsToPixel <= 0)
@@ -169,12 +169,12 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.Controls
             while (true)
             {
                 x = markerBoundsMin + step * (markerWidth / widthInSteps);
-                var widthValue = lowest + step * slider.Stp;
+                var tickValue = lowest + step * slider.Stp;
 
                 // draw marker
                 canvas.DrawLine(x, rulerLineY - markerLineHeight / 2, x, rulerLineY + markerLineHeight / 2, linePaint);
                 // draw label
-                DrawLabel(canvas, bounds, x, widthValue);
+                DrawLabel(canvas, bounds, x, tickValue);
 
                 // The last tick is clamped to widthInSteps so the highest value always gets a tick
                 // and label. With 10 steps and an interval of 4, ticks fall on steps 0, 4, 8 and
@@ -194,9 +194,9 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.Controls
             canvas.Restore();
 
             // draw curValue
-            if (mCurrentValue != int.MinValue)
+            if (adjustedOffset != int.MinValue)
             {
-                x = ValueToX(markerBoundsMin, markerWidth, actual + mCurrentValue);
+                x = ValueToX(markerBoundsMin, markerWidth, actual + adjustedOffset);
                 canvas.Save();
                 canvas.Translate(x, rulerLineY);
                 canvas.DrawPath(currentMarkerPath, currentMarkerPaint);
@@ -241,7 +241,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.Controls
                 // later labels.
                 if (glyphForChar.Any(g => g == 0))
                 {
-                    var guess = glyphForChar.Count(g => g == 0);
+                    var fewestMissingGlyphs = glyphForChar.Count(g => g == 0);
                     var fallback = labelPaint.Typeface;
 
                     var i = 0;
@@ -255,12 +255,12 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.Controls
 
                         var count = glyphForChar.Count(g => g == 0);
 
-                        if (count < guess)
+                        if (count < fewestMissingGlyphs)
                         {
                             fallback = typeface;
-                            guess = count;
+                            fewestMissingGlyphs = count;
                         }
-                    } while (guess > 0 && i < text.Length);
+                    } while (fewestMissingGlyphs > 0 && i < text.Length);
 
                     labelPaint.Typeface = fallback;
                 }
