@@ -27,7 +27,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Converter
 			// Splitting on "{0}" yields two parts when the translation holds the marker once, e.g.
 			// "Serial {0} found" gives "Serial " and " found"; the code reads index 1, so the
 			// marker must be present.
-			var endTranslation = translation.Split(new[] { "{0}" }, System.StringSplitOptions.None);
+			var translationParts = translation.Split(new[] { "{0}" }, System.StringSplitOptions.None);
 			var resultString = new FormattedString();
 
 			// This label is created only to copy its paragraph color, font family and size onto
@@ -37,7 +37,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Converter
 				Type = OBLabel.LabelType.Paragraph
 			};
 
-			resultString.Spans.Add(new Span { Text = endTranslation[0], ForegroundColor = obLabel.TextColor, FontFamily = obLabel.FontFamily, FontSize = obLabel.FontSize });
+			resultString.Spans.Add(new Span { Text = translationParts[0], ForegroundColor = obLabel.TextColor, FontFamily = obLabel.FontFamily, FontSize = obLabel.FontSize });
 			resultString.Spans.Add(
 				new Span
 				{
@@ -47,7 +47,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Converter
 					FontFamily = obLabel.FontFamily,
 					FontAttributes = FontAttributes.Bold
 				});
-			resultString.Spans.Add(new Span { Text = endTranslation[1], ForegroundColor = obLabel.TextColor, FontFamily = obLabel.FontFamily, FontSize = obLabel.FontSize });
+			resultString.Spans.Add(new Span { Text = translationParts[1], ForegroundColor = obLabel.TextColor, FontFamily = obLabel.FontFamily, FontSize = obLabel.FontSize });
 
 			return resultString;
 		}
