@@ -71,7 +71,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Common
         {
             viewModel = ViewModelBinder.BindViewModel<BasicPageViewModel>(this);
             viewModel.PropertyChanged += ViewModelOnPropertyChanged;
-            StatusBarContentView = (ContentView)new StatusBarView();
+            StatusBarContentView = new StatusBarView();
             timeOnPage = new Stopwatch();
             timeOnPage.Start();
             UserMetrics.TrackVisitPage(GetType());
@@ -177,18 +177,18 @@ namespace MELTAZA.LANLEBEX.Cockpit.Common
         /// </summary>
         private void SetSelectedDeviceBatteryLowReminder(bool? showLowerBatteryLowReminder = null, bool? showUpperBatteryLowReminder = null)
         {
-            bool flag = false;
+            bool deviceChanged = false;
             if (showLowerBatteryLowReminder.HasValue && viewModel.SelectedDevice != null && (!viewModel.SelectedDevice.ShowLowerBatteryLowReminder.HasValue || !viewModel.SelectedDevice.ShowLowerBatteryLowReminder.Value.Equals(showLowerBatteryLowReminder)))
             {
                 viewModel.SelectedDevice.ShowLowerBatteryLowReminder = showLowerBatteryLowReminder;
-                flag = true;
+                deviceChanged = true;
             }
             if (showUpperBatteryLowReminder.HasValue && viewModel.SelectedDevice != null && (!viewModel.SelectedDevice.ShowUpperBatteryLowReminder.HasValue || !viewModel.SelectedDevice.ShowUpperBatteryLowReminder.Value.Equals(showUpperBatteryLowReminder)))
             {
                 viewModel.SelectedDevice.ShowUpperBatteryLowReminder = showUpperBatteryLowReminder;
-                flag = true;
+                deviceChanged = true;
             }
-            if (flag)
+            if (deviceChanged)
             {
                 Task.Run(() => SimpleIoc.Default.GetInstance<ICockpitDeviceService>().SaveDevice(viewModel.SelectedDevice));
             }
@@ -461,10 +461,9 @@ namespace MELTAZA.LANLEBEX.Cockpit.Common
                 base.MainContentView.IsEnabled = false;
                 DisableMenuSliding = true;
                 isAppUsageConsentOpen = true;
-                ISettingsService settingsService = settings;
                 // Any result other than Accepted counts as declined. Consent is then asked again
                 // on the next appearance.
-                settingsService.AppUsageConsentAccepted = (await ShowCustomDialog(typeof(AppUsageConsent), new AppUsageConsentViewModel(systemService, translationService, localizer))) == DialogResult.Accepted;
+                settings.AppUsageConsentAccepted = (await ShowCustomDialog(typeof(AppUsageConsent), new AppUsageConsentViewModel(systemService, translationService, localizer))) == DialogResult.Accepted;
                 isAppUsageConsentOpen = false;
                 if (settings.AppUsageConsentAccepted)
                 {
@@ -502,19 +501,19 @@ namespace MELTAZA.LANLEBEX.Cockpit.Common
             {
                 return false;
             }
-            IOBNavigationService instance = SimpleIoc.Default.GetInstance<IOBNavigationService>();
+            IOBNavigationService navigationService = SimpleIoc.Default.GetInstance<IOBNavigationService>();
             // From a root page other than home or my-modes, with no dialog open, back goes to the
             // startup page or, failing that, the home page, instead of leaving.
-            if (base.IsRoot && instance.CurrentPageKey != "MYMODES_PAGE" && instance.CurrentPageKey != "HOME_PAGE" && !base.IsDialogActive)
+            if (base.IsRoot && navigationService.CurrentPageKey != "MYMODES_PAGE" && navigationService.CurrentPageKey != "HOME_PAGE" && !base.IsDialogActive)
             {
                 MasterDetailApplication masterDetailApplication = (MasterDetailApplication)Application.Current;
                 if (masterDetailApplication.MasterDetailNavigation.StartupPageKey != null)
                 {
-                    instance.NavigateTo(masterDetailApplication.MasterDetailNavigation.StartupPageKey);
+                    navigationService.NavigateTo(masterDetailApplication.MasterDetailNavigation.StartupPageKey);
                 }
                 else
                 {
-                    instance.NavigateTo(masterDetailApplication.MasterDetailNavigation.HomePageKey);
+                    navigationService.NavigateTo(masterDetailApplication.MasterDetailNavigation.HomePageKey);
                 }
                 return true;
             }
@@ -577,8 +576,8 @@ namespace MELTAZA.LANLEBEX.Cockpit.Common
             {
                 return;
             }
-            bool flag = viewModel.SelectedDevice != null && viewModel.SelectedDevice.DeepSleepMode;
-            if (flag)
+            bool isInDeepSleep = viewModel.SelectedDevice != null && viewModel.SelectedDevice.DeepSleepMode;
+            if (isInDeepSleep)
             {
                 base.BusyGrayOut = true;
                 base.BusyShowActivityIndication = false;
@@ -591,7 +590,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Common
                 base.BusyButtonText = string.Empty;
                 base.BusyShowButton = false;
             }
-            base.Busy = flag;
+            base.Busy = isInDeepSleep;
         }
     }
 }
