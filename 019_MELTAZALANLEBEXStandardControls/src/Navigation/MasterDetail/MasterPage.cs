@@ -262,12 +262,12 @@ namespace MELTAZA.LANLEBEX.StandardControls.Navigation.MasterDetail
             {
                 // Remembers each line's enabled state by its position in SelectionLines, so the
                 // list must not change while navigation is awaited.
-                bool[] IsEnabled = new bool[SelectionLines.Count];
+                bool[] lineWasEnabled = new bool[SelectionLines.Count];
                 int idx = 0;
 
                 foreach (MasterPageSelectionLineView view in SelectionLines)
                 {
-                    IsEnabled[idx++] = view.LineIsEnabled;
+                    lineWasEnabled[idx++] = view.LineIsEnabled;
                     // All lines stay disabled until navigation finishes, which blocks double taps
                     // and taps on other entries.
                     view.LineIsEnabled = false;
@@ -280,7 +280,7 @@ namespace MELTAZA.LANLEBEX.StandardControls.Navigation.MasterDetail
                 {
                     // Restores the states saved before; changes made to line states during
                     // navigation are overwritten here.
-                    view.LineIsEnabled = IsEnabled[idx++];
+                    view.LineIsEnabled = lineWasEnabled[idx++];
                 }
 
                 // The menu closes only after navigation has completed, when
