@@ -391,25 +391,25 @@ namespace MELTAZA.LANLEBEX.Cockpit
             var sections = new List<NavigationSection>();
             navigation.NavigationSections = sections;
 
-            string section1Name = AppTranslate.Translate("nav_device");
+            string deviceSectionName = AppTranslate.Translate("nav_device");
             var selectedDevice = await SimpleIoc.Default
                 .GetInstance<ICockpitDeviceService>()
                 .GetSelectedDevice(forceLoadingFromDb: false);
             if (selectedDevice != null)
             {
-                section1Name = selectedDevice.CustomName;
+                deviceSectionName = selectedDevice.CustomName;
             }
 
 
             // Device section
-            var section1 = new NavigationSection(section1Name);
-            section1.AddPage("MYMODES_PAGE", AppTranslate.Translate("nav_modes"));
-            section1.AddPage("HEEL_HEIGHT", AppTranslate.Translate("nav_heelheight"));
-            section1.AddPage("FUNCTIONS_PAGE", AppTranslate.Translate("nav_functions"));
-            section1.AddPage("SETTINGS", AppTranslate.Translate("nav_settings"));
-            section1.AddPage("THERAPY_PAGE", AppTranslate.Translate("lbl_training"));
-            section1.AddPage("STATUS", AppTranslate.Translate("nav_status"));
-            sections.Add(section1);
+            var deviceSection = new NavigationSection(deviceSectionName);
+            deviceSection.AddPage("MYMODES_PAGE", AppTranslate.Translate("nav_modes"));
+            deviceSection.AddPage("HEEL_HEIGHT", AppTranslate.Translate("nav_heelheight"));
+            deviceSection.AddPage("FUNCTIONS_PAGE", AppTranslate.Translate("nav_functions"));
+            deviceSection.AddPage("SETTINGS", AppTranslate.Translate("nav_settings"));
+            deviceSection.AddPage("THERAPY_PAGE", AppTranslate.Translate("lbl_training"));
+            deviceSection.AddPage("STATUS", AppTranslate.Translate("nav_status"));
+            sections.Add(deviceSection);
 
             // Activity section
             var activitySection = new NavigationSection(AppTranslate.Translate("nav_activity_section"), "ActivitySectionKey");
@@ -640,17 +640,17 @@ namespace MELTAZA.LANLEBEX.Cockpit
             // below assume the three sections built in CreateMasterDetailAsync.
             if (masterDetailSectionTitles != null && masterDetailSectionTitles.Count >= 3)
             {
-                var section1Name = AppTranslate.Translate("nav_device");
+                var deviceSectionName = AppTranslate.Translate("nav_device");
 
                 var deviceService = SimpleIoc.Default.GetInstance<ICockpitDeviceService>();
                 var selectedDevice = await deviceService.GetSelectedDevice(forceLoadingFromDb: false);
                 // An empty or missing custom name keeps the translated default title.
                 if (selectedDevice != null && !string.IsNullOrEmpty(selectedDevice.CustomName))
                 {
-                    section1Name = selectedDevice.CustomName;
+                    deviceSectionName = selectedDevice.CustomName;
                 }
 
-                masterDetailSectionTitles[0].Text = section1Name;
+                masterDetailSectionTitles[0].Text = deviceSectionName;
                 masterDetailSectionTitles[1].Text = AppTranslate.Translate("nav_activity_section");
                 masterDetailSectionTitles[2].Text = AppTranslate.Translate("nav_general");
             }
