@@ -383,7 +383,7 @@ namespace MELTAZA.LANLEBEX.StandardControls
                 return;
 
             var slc = (OBScrollableListSelection)bindable;
-            var bindings = ((DataTemplate)slc.ListView.ItemTemplate).Bindings;
+            var bindings = slc.ListView.ItemTemplate.Bindings;
             if (string.IsNullOrWhiteSpace((string)newValue))
                 bindings.Remove(OBCheckCell.FullTextProperty);
             else

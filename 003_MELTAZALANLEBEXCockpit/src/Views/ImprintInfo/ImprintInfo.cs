@@ -40,7 +40,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.ImprintInfo
 		public override void InfoBarDetailIsShown(bool isShown)
 		{
 			base.InfoBarDetailIsShown(isShown);
-			((BasicPageViewModel)viewModel).InfoBarDetailsHidden = !isShown;
+			viewModel.InfoBarDetailsHidden = !isShown;
 		}
 	}
 }

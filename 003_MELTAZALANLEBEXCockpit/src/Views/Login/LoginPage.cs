@@ -29,7 +29,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.Login
 			base.OnAppearing();
 
 			// Call OnAppearing of the basic page view model manually.
-			((BasicPageViewModel)loginViewModel).OnAppearing();
+			loginViewModel.OnAppearing();
 
 			await loginViewModel.OnAppearingAsync();
 			// The flag is read only after OnAppearingAsync completes, so the root state reflects

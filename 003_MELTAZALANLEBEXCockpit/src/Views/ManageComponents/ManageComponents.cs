@@ -26,7 +26,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.ManageComponents
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            ((BasicPageViewModel)manageComponentViewModel).OnAppearing();
+            manageComponentViewModel.OnAppearing();
         }
 
         protected override void OnDisappearing()
@@ -39,7 +39,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Views.ManageComponents
         {
             // The view model keeps the inverse flag: details hidden is true when isShown is false.
             base.InfoBarDetailIsShown(isShown);
-            ((BasicPageViewModel)manageComponentViewModel).InfoBarDetailsHidden = !isShown;
+            manageComponentViewModel.InfoBarDetailsHidden = !isShown;
         }
     }
 }
