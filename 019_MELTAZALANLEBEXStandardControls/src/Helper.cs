@@ -24,8 +24,7 @@ namespace MELTAZA.LANLEBEX.StandardControls
                 Stream stream = assembly.GetManifestResourceStream($"{type.GetTypeInfo().Namespace}.{filename}");
                 // A missing resource gives a null stream, so ReadFully throws and the catch turns
                 // that into a null result.
-                byte[] bytes = ReadFully(stream);
-                return bytes;
+                return ReadFully(stream);
             }
             catch
             {

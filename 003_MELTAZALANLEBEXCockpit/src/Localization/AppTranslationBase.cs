@@ -64,9 +64,7 @@ namespace MELTAZA.LANLEBEX.Cockpit.Localization
 
         private ResourceManager ResourceManagerGet()
         {
-            ResourceManager resourceManager = new ResourceManager(ResourceId, Assembly);
-
-            return resourceManager;
+            return new ResourceManager(ResourceId, Assembly);
         }
 
         public object ProvideValue(IServiceProvider serviceProvider)

@@ -19,9 +19,7 @@ namespace MELTAZA.LANLEBEX.StandardControls.Localization
         {
             get
             {
-                System.Type type = typeof(StdTranslate);
-                System.Reflection.TypeInfo typeInfo = type.GetTypeInfo();
-                return typeInfo.Assembly;
+                return typeof(StdTranslate).GetTypeInfo().Assembly;
             }
         }
 
