@@ -23,7 +23,7 @@ using Xunit;
 namespace Cockpit.Tests.Android
 {
     /// <summary>
-    /// 002 on the Android stand-in's radio, with the simulated prosthesis in range, driven from
+    /// MELTAZA.LANLEBEX.Bluetooth.Droid on the Android stand-in's radio, with the simulated prosthesis in range, driven from
     /// the main thread as the app drives it.
     /// </summary>
     [Collection("Android")]

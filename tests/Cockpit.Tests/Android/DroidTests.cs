@@ -15,7 +15,8 @@ using Xunit;
 namespace Cockpit.Tests.Android
 {
     /// <summary>
-    /// 009 and 013 on the Android stand-in, and the stand-in's radio as 002 listens to it.
+    /// MELTAZA.LANLEBEX.Core.Droid and Storage.Droid on the Android stand-in, and the stand-in's
+    /// radio as MELTAZA.LANLEBEX.Bluetooth.Droid listens to it.
     /// </summary>
     [Collection("Android")]
     public class DroidTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace Cockpit.Tests.Base
 {
     /// <summary>
-    /// The per-day calculation of 016 over small made-up counter logs.
+    /// The per-day calculation of ObteZa.ActivityData over small made-up counter logs.
     /// </summary>
     public class ActivityDataTests
     {

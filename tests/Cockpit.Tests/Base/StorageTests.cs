@@ -8,7 +8,7 @@ using Xunit;
 namespace Cockpit.Tests.Base
 {
     /// <summary>
-    /// 017's database and storage services on a real SQLite file in a temporary folder.
+    /// MELTAZA.LANLEBEX.Storage.Core's database and storage services on a real SQLite file in a temporary folder.
     /// </summary>
     public class StorageTests : IDisposable
     {

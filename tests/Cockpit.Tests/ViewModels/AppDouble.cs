@@ -16,7 +16,7 @@ using MELTAZA.LANLEBEX.ViennaRemoting.UNE.Model;
 namespace Cockpit.Tests.ViewModels
 {
     /// <summary>
-    /// What the app (003) and its activity (006) give the view models, and the user at its
+    /// What the app (App) and its activity (MainActivity) give the view models, and the user at its
     /// dialogs: texts shown by their keys, navigation and dialogs recorded, the input dialog
     /// answered with <see cref="Input"/>, every consent and invitation accepted, every device
     /// compatible.
