@@ -29,8 +29,8 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
 
         private readonly BluetoothBroadcastReceiver broadcastReceiver;
         /// <summary>
-        /// Holds the addresses seen in the current scan, named or not, so that a device reported
-        /// again is treated as an update rather than a new discovery.
+        /// Holds the addresses listed in the current scan, so that a device reported again is
+        /// treated as an update rather than a new discovery.
         /// </summary>
         private readonly HashSet<string> scanResult = new HashSet<string>();
         private readonly object scanResultLock = new object();
@@ -240,7 +240,8 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
             }
 
             // Discovery often reports a device first without a name and again once the name has
-            // been resolved; the update path below fills in the name on the listed entry.
+            // been resolved; only the named report is listed, and the update path below fills in
+            // a changed name on the listed entry.
             if (alreadyScanned)
             {
                 lock (deviceListLock)
@@ -259,12 +260,11 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
                 return;
             }
 
-            // The address is recorded even when the name is null, so a nameless first report is
-            // never listed and a later named report only updates DeviceList if an entry already
-            // exists there.
+            // The address is recorded only with a name, so a nameless first report leaves the
+            // named report that follows it to be listed here.
             lock (scanResultLock)
             {
-                scanResult.Add(device.Address);
+                if (device.Name != null) scanResult.Add(device.Address);
             }
 
             if (device.Name != null)

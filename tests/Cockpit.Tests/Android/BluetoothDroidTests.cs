@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
+using Android.Content;
 using Android.Bluetooth;
 using Android.OS;
 using Cockpit.Tests.DeviceStack;
@@ -56,11 +57,25 @@ namespace Cockpit.Tests.Android
             var finished = new TaskCompletionSource<bool>();
             service.OnDeviceDiscovered += device => names.Add(device.Name);
             service.OnDeviceScanFinished += devices => finished.TrySetResult(true);
+            // Android reports a device first without a name and again once the name is resolved.
+            var reports = new[]
+            {
+                BluetoothAdapter.DefaultAdapter.AddRemoteDevice(null, "00:11:22:33:44:66", null),
+                BluetoothAdapter.DefaultAdapter.AddRemoteDevice("Named later", "00:11:22:33:44:66", null)
+            };
 
-            OnMainThread(() => service.ScanForDevices());
+            OnMainThread(() =>
+            {
+                service.ScanForDevices();
+                foreach (var report in reports)
+                {
+                    Application.Context.SendBroadcast(new Intent(BluetoothDevice.ActionFound).PutExtra(BluetoothDevice.ExtraDevice, report));
+                }
+            });
             await finished.Task.WaitAsync(Timeout);
 
             Assert.Contains(prosthesis.Settings.BluetoothName, names);
+            Assert.Contains("Named later", names);
             Assert.False(service.IsScanning || BluetoothAdapter.DefaultAdapter.IsDiscovering);
         }
 
