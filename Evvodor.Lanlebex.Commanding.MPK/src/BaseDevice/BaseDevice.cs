@@ -170,13 +170,14 @@ namespace Evvodor.Lanlebex.Commanding.MPK.BaseDevice
             var timeoutTokenSource = new CancellationTokenSource(millisecondsTimeout);
             timeoutTokenSource.Token.Register(() => tcs.TrySetResult(new TApplicationLayerCommand { ResponseStatus = RESPONSESTATUS_TIMED_OUT }));
             // This replaces the callback of any earlier command, so a late response to that
-            // command lands here.
+            // command lands here; its command bytes differ from this command's, so the read
+            // fails with the status untouched and the reply is passed over.
             _dataReceivedCallback = (data) =>
             {
                 var result = new TApplicationLayerCommand();
                 try
                 {
-                    result.ReadFromProtocolPayload(data);
+                    if (!result.ReadFromProtocolPayload(data) && result.ResponseStatus == Lanlebex.DeviceRemoting.UnifiedCommanding.ApplicationLayer.ApplicationLayerCommand.SUCCESS_STATUS) return;
                     tcs.TrySetResult(result);
                 }
                 catch (Exception)
