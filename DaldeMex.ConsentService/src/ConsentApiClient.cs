@@ -632,7 +632,7 @@ namespace DaldeMex.ConsentService
         /// <param name="documentVersionId"></param>
         /// <param name="dto"></param>
         /// <returns></returns>
-        public async Task<RestResponse<AgreementDocumentVersionDto>> UpdateAgreementDocumentVersionAsync(string documentId, string documentVersionId, AgreementDocumentDto dto)
+        public async Task<RestResponse<AgreementDocumentVersionDto>> UpdateAgreementDocumentVersionAsync(string documentId, string documentVersionId, AgreementDocumentVersionDto dto)
         {
             HttpResponseMessage response = null;
 
@@ -640,9 +640,6 @@ namespace DaldeMex.ConsentService
             {
                 client.SetBearerToken(await base.GetAccessToken());
 
-                // The body is an AgreementDocumentDto while the result is read as an
-                // AgreementDocumentVersionDto, so only the fields the two types share are
-                // serialized here.
                 response = await client.PutAsJsonAsync(ConsentApiEndpoints.UPDATE_AGREEMENT_DOCUMENT_VERSION.Replace("{documentId}", documentId).Replace("{documentVersionId}", documentVersionId), dto);
             }
             catch (Exception)

@@ -151,13 +151,10 @@ namespace DaldeMex.ConsentService
             string documentId,
             string documentVersionId);
 
-        /// <summary>
-        /// Takes a document dto, not a version dto, while returning a version.
-        /// </summary>
         Task<RestResponse<AgreementDocumentVersionDto>> UpdateAgreementDocumentVersionAsync(
             string documentId,
             string documentVersionId,
-            AgreementDocumentDto dto);
+            AgreementDocumentVersionDto dto);
 
         Task<RestResponse> DeleteAgreementDocumentVersionAsync(
             string documentId,

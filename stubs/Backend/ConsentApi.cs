@@ -283,10 +283,10 @@ namespace Cockpit.Backend
                 }
             });
 
-            // The client sends a document body here: its title and description go to the version.
+            // The sent version replaces the stored one, which keeps its id, document and number.
             consent.MapPut("/documents/{documentId}/versions/{versionId}", async (HttpRequest request, string documentId, string versionId) =>
             {
-                var dto = await BackendServer.ReadJsonAsync<AgreementDocumentDto>(request);
+                var dto = await BackendServer.ReadJsonAsync<AgreementDocumentVersionDto>(request);
                 lock (store)
                 {
                     var version = store.FindVersion(documentId, versionId);
@@ -294,10 +294,12 @@ namespace Cockpit.Backend
                     {
                         return Results.NotFound();
                     }
-                    version.Title = dto.Title;
-                    version.Description = dto.Description;
-                    store.Audit(Guid.Empty, AuditLogAction.DocumentVersionChange, $"{documentId} version {version.Version} updated");
-                    return BackendServer.Json(version);
+                    dto.Id = version.Id;
+                    dto.AgreementDocumentId = version.AgreementDocumentId;
+                    dto.Version = version.Version;
+                    store.Versions[store.Versions.IndexOf(version)] = dto;
+                    store.Audit(Guid.Empty, AuditLogAction.DocumentVersionChange, $"{documentId} version {dto.Version} updated");
+                    return BackendServer.Json(dto);
                 }
             });
 
