@@ -45,8 +45,7 @@ namespace MELTAZA.LANLEBEX.Pnp
         {
             get
             {
-                // Sums the two positions recorded during a full Deserialize; InterruptTableSize is
-                // an absolute stream position, not a length of its own.
+                // Sums the two lengths recorded during a full Deserialize.
                 return (ushort)(this.InterruptTableSize + this.StructureSize);
             }
         }
@@ -263,8 +262,8 @@ namespace MELTAZA.LANLEBEX.Pnp
             this.InterruptTables[0].Deserialize(reader);
             this.InterruptTables[1].Deserialize(reader);
             // Recorded before BootDisable is read, so the two BootDisable bytes are not counted in
-            // BootInfoMemSize.
-            this.InterruptTableSize = (ushort)stream.Position;
+            // BootInfoMemSize; the structure before the tables is not counted either.
+            this.InterruptTableSize = (ushort)(stream.Position - this.StructureSize);
             if (this.StructureVersion >= 7)
             {
                 this.BootDisable = reader.ReadUInt16();
