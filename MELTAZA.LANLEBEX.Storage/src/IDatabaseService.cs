@@ -35,7 +35,7 @@ namespace MELTAZA.LANLEBEX.Storage
         /// Completes with true once the table exists, whether or not it was newly made.
         /// </summary>
         Task<bool> CreateTableAsync<T>() where T : new();
-        Task<int> DeleteAsync(object primaryKey);
+        Task<int> DeleteAsync(object item);
         Task<int> DeleteAllAsync(IEnumerable items);
         Task<int> DropTableAsync<T>() where T : new();
         Task<T> GetAsync<T>(object pk) where T : new();

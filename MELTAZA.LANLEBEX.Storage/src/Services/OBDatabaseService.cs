@@ -116,9 +116,9 @@ namespace MELTAZA.LANLEBEX.Storage.Services
         /// Every method from here on needs OpenDatabase to have run first, or the connection is
         /// null.
         /// </summary>
-        public Task<int> DeleteAsync(object primaryKey)
+        public Task<int> DeleteAsync(object item)
         {
-            return openDatabase.DeleteAsync(primaryKey);
+            return openDatabase.DeleteAsync(item);
         }
 
         public Task<int> DeleteAllAsync(IEnumerable items)
