@@ -260,15 +260,15 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
                 return;
             }
 
-            // The address is recorded only with a name, so a nameless first report leaves the
-            // named report that follows it to be listed here.
-            lock (scanResultLock)
-            {
-                if (device.Name != null) scanResult.Add(device.Address);
-            }
-
             if (device.Name != null)
             {
+                // The address is recorded only with a name, so a nameless first report leaves the
+                // named report that follows it to be listed here.
+                lock (scanResultLock)
+                {
+                    scanResult.Add(device.Address);
+                }
+
                 var deviceDataSourceDroid = new SppDataSource_Droid(device)
                 {
                     UseInsecureRfcommSocket = UseInsecureRfcommSocketDefaultSetting
